@@ -1,0 +1,3 @@
+namespace Xilium.CefGlue.WindowsForms
+{
+}

@@ -1,0 +1,2 @@
+namespace Xilium.CefGlue.WindowsForms
+{}

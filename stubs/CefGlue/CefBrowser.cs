@@ -1,0 +1,346 @@
+// Stand-in for the engine's browsers, hosts and frames (see CefRuntime.cs). A browser keeps its
+// navigation history and a script context per page; the host offers the entry points that drive
+// the client's handlers as the engine would: a right-click and a chosen menu command, a key
+// event, a JS dialog, a download and a permission request. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace Xilium.CefGlue
+{
+    public abstract class CefClient
+    {
+        protected virtual CefContextMenuHandler GetContextMenuHandler() { return null; }
+        protected virtual CefDownloadHandler GetDownloadHandler() { return null; }
+        protected virtual CefJSDialogHandler GetJSDialogHandler() { return null; }
+        protected virtual CefKeyboardHandler GetKeyboardHandler() { return null; }
+        protected virtual CefFocusHandler GetFocusHandler() { return null; }
+        protected virtual CefPermissionHandler GetPermissionHandler() { return null; }
+
+        internal CefContextMenuHandler ContextMenuHandler { get { return GetContextMenuHandler(); } }
+        internal CefDownloadHandler DownloadHandler { get { return GetDownloadHandler(); } }
+        internal CefJSDialogHandler JSDialogHandler { get { return GetJSDialogHandler(); } }
+        internal CefKeyboardHandler KeyboardHandler { get { return GetKeyboardHandler(); } }
+        internal CefFocusHandler FocusHandler { get { return GetFocusHandler(); } }
+        internal CefPermissionHandler PermissionHandler { get { return GetPermissionHandler(); } }
+    }
+
+    public struct CefPoint
+    {
+        public CefPoint(int x, int y) : this() { X = x; Y = y; }
+        public int X { get; set; }
+        public int Y { get; set; }
+    }
+
+    public struct CefRectangle
+    {
+        public CefRectangle(int x, int y, int width, int height) : this() { X = x; Y = y; Width = width; Height = height; }
+        public int X { get; set; }
+        public int Y { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+    }
+
+    public sealed class CefBrowserSettings
+    {
+    }
+
+    public sealed class CefWindowInfo
+    {
+        private CefWindowInfo() { }
+
+        public static CefWindowInfo Create() { return new CefWindowInfo(); }
+
+        public IntPtr ParentHandle { get; private set; }
+        public string Name { get; private set; }
+        public bool IsPopup { get; private set; }
+        public CefRectangle Bounds { get; private set; }
+
+        public void SetAsChild(IntPtr parentHandle, CefRectangle rect)
+        {
+            ParentHandle = parentHandle;
+            Bounds = rect;
+        }
+
+        public void SetAsPopup(IntPtr parentHandle, string name)
+        {
+            ParentHandle = parentHandle;
+            Name = name;
+            IsPopup = true;
+        }
+    }
+
+    public sealed class CefFrame
+    {
+        private readonly CefBrowser _browser;
+        private CefV8Context _context;
+
+        internal CefFrame(CefBrowser browser) { _browser = browser; }
+
+        public string Url { get; internal set; }
+
+        public CefBrowser Browser { get { return _browser; } }
+
+        public void LoadUrl(string url) { _browser.Navigate(url); }
+
+        /// <summary>Runs a script that is one call into the page's registered functions (see CefRuntime.Run).</summary>
+        public void ExecuteJavaScript(string code, string url, int line)
+        {
+            CefRuntime.Run(code, _context);
+        }
+
+        public CefV8Context GetV8Context() { return _context; }
+
+        // A new page gets a new script context, which the render process handler fills.
+        internal void CreateContext()
+        {
+            _context = new CefV8Context();
+            var handler = CefRuntime.App == null ? null : CefRuntime.App.RenderProcessHandler;
+            if (handler != null) handler.ContextCreated(_browser, this, _context);
+        }
+    }
+
+    public sealed class CefBrowser
+    {
+        private static int _lastId;
+        private readonly List<string> _history = new List<string>();
+        private int _index = -1;
+        private readonly CefFrame _mainFrame;
+        private readonly CefBrowserHost _host;
+
+        internal CefBrowser(CefBrowserHost host, bool isPopup)
+        {
+            _host = host;
+            _mainFrame = new CefFrame(this);
+            Identifier = ++_lastId;
+            IsPopup = isPopup;
+            IsValid = true;
+        }
+
+        public int Identifier { get; private set; }
+        public bool IsPopup { get; private set; }
+        public bool IsValid { get; internal set; }
+        public bool HasDocument { get { return _mainFrame.Url != null; } }
+        public bool CanGoBack { get { return _index > 0; } }
+        public bool CanGoForward { get { return _index < _history.Count - 1; } }
+
+        public CefBrowserHost GetHost() { return _host; }
+        public CefFrame GetMainFrame() { return _mainFrame; }
+
+        public void GoBack() { if (CanGoBack) Show(--_index); }
+        public void GoForward() { if (CanGoForward) Show(++_index); }
+        public void Reload() { if (_index >= 0) Show(_index); }
+        public void ReloadIgnoreCache() { Reload(); }
+
+        internal void Navigate(string url)
+        {
+            if (string.IsNullOrEmpty(url)) return;
+            _history.RemoveRange(_index + 1, _history.Count - _index - 1);
+            _history.Add(url);
+            Show(++_index);
+        }
+
+        private void Show(int index)
+        {
+            _mainFrame.Url = _history[index];
+            _mainFrame.CreateContext();
+        }
+    }
+
+    public sealed class CefBrowserHost : IDisposable
+    {
+        private readonly CefClient _client;
+        private readonly CefBrowser _browser;
+
+        private CefBrowserHost(CefWindowInfo windowInfo, CefClient client)
+        {
+            _client = client;
+            WindowInfo = windowInfo;
+            _browser = new CefBrowser(this, windowInfo != null && windowInfo.IsPopup);
+        }
+
+        public static CefBrowser CreateBrowserSync(CefWindowInfo windowInfo, CefClient client, CefBrowserSettings settings, string url)
+        {
+            var host = new CefBrowserHost(windowInfo, client);
+            host._browser.Navigate(url);
+            return host._browser;
+        }
+
+        public CefWindowInfo WindowInfo { get; private set; }
+        public CefClient Client { get { return _client; } }
+        public bool HasDevTools { get; private set; }
+        public bool HasFocus { get; private set; }
+
+        public CefBrowser GetBrowser() { return _browser; }
+
+        // The stand-in opens no window of its own.
+        public IntPtr GetWindowHandle() { return IntPtr.Zero; }
+
+        public void ShowDevTools(CefWindowInfo windowInfo, CefClient client, CefBrowserSettings browserSettings, CefPoint inspectElementAt)
+        {
+            HasDevTools = true;
+        }
+
+        public void CloseBrowser(bool forceClose) { _browser.IsValid = false; }
+
+        /// <summary>Gaining focus tells the focus handler; focusing a focused browser does not.</summary>
+        public void SetFocus(bool focus)
+        {
+            var gained = focus && !HasFocus;
+            HasFocus = focus;
+            var handler = _client == null ? null : _client.FocusHandler;
+            if (gained && handler != null) handler.GotFocus(_browser);
+        }
+
+        // Mouse input reaches a page that the stand-in does not lay out: nothing is hit.
+        public void SendMouseClickEvent(CefMouseEvent mouseEvent, CefMouseButtonType type, bool mouseUp, int clickCount) { }
+        public void SendMouseMoveEvent(CefMouseEvent mouseEvent, bool mouseLeave) { }
+
+        /// <summary>A key event goes to the keyboard handler; returns whether it handled it.</summary>
+        public bool SendKeyEvent(CefKeyEvent keyEvent)
+        {
+            var handler = _client == null ? null : _client.KeyboardHandler;
+            return handler != null && handler.KeyEvent(_browser, keyEvent, IntPtr.Zero);
+        }
+
+        /// <summary>
+        /// A page opens a JS dialog. The dialog handler answers through the callback; returns the
+        /// answer's success flag and input, false where the dialog was not answered.
+        /// </summary>
+        public bool RunJSDialog(CefJSDialogType dialogType, string messageText, string defaultPromptText, out string userInput)
+        {
+            var callback = new CefJSDialogCallback();
+            var handler = _client == null ? null : _client.JSDialogHandler;
+            bool suppress;
+            if (handler != null) handler.JSDialog(_browser, _browser.GetMainFrame().Url, dialogType, messageText, defaultPromptText, callback, out suppress);
+            userInput = callback.UserInput;
+            return callback.Success;
+        }
+
+        /// <summary>A right-click: builds the default menu for what was clicked and lets the handler change it.</summary>
+        public CefMenuModel ShowContextMenu(CefContextMenuParams state)
+        {
+            var model = CefMenuModel.CreateDefault(state, _browser);
+            var handler = _client == null ? null : _client.ContextMenuHandler;
+            if (handler != null) handler.BeforeContextMenu(_browser, _browser.GetMainFrame(), state, model);
+            return model;
+        }
+
+        /// <summary>A chosen menu command goes to the handler; the engine runs the navigation ones that it leaves.</summary>
+        public bool RunContextMenuCommand(CefContextMenuParams state, int commandId)
+        {
+            var handler = _client == null ? null : _client.ContextMenuHandler;
+            if (handler != null && handler.ContextMenuCommand(_browser, _browser.GetMainFrame(), state, commandId, CefEventFlags.None)) return true;
+            switch ((CefMenuId)commandId)
+            {
+                case CefMenuId.Back: _browser.GoBack(); return true;
+                case CefMenuId.Forward: _browser.GoForward(); return true;
+                case CefMenuId.Reload: _browser.Reload(); return true;
+                default: return false;
+            }
+        }
+
+        /// <summary>A download that the page starts; see CefDownloadItem.</summary>
+        public CefDownloadItem StartDownload(string url)
+        {
+            return CefDownloadItem.Start(_browser, _client == null ? null : _client.DownloadHandler, url);
+        }
+
+        public CefMediaAccessPermissionTypes RequestMediaAccessPermission(string requestingOrigin, CefMediaAccessPermissionTypes requestedPermissions)
+        {
+            var callback = new CefMediaAccessCallback();
+            var handler = _client == null ? null : _client.PermissionHandler;
+            if (handler == null || !handler.RequestMediaAccessPermission(_browser, _browser.GetMainFrame(), requestingOrigin, requestedPermissions, callback)) return CefMediaAccessPermissionTypes.None;
+            return callback.Allowed;
+        }
+
+        public CefPermissionRequestResult ShowPermissionPrompt(ulong promptId, string requestingOrigin, CefPermissionRequestTypes requestedPermissions)
+        {
+            var callback = new CefPermissionPromptCallback();
+            var handler = _client == null ? null : _client.PermissionHandler;
+            if (handler == null || !handler.ShowPermissionPrompt(_browser, promptId, requestingOrigin, requestedPermissions, callback)) return CefPermissionRequestResult.Ignore;
+            if (callback.Result.HasValue) handler.DismissPermissionPrompt(_browser, promptId, callback.Result.Value);
+            return callback.Result ?? CefPermissionRequestResult.Ignore;
+        }
+
+        public void Dispose() { }
+    }
+
+    [Flags]
+    public enum CefEventFlags
+    {
+        None = 0,
+        CapsLockOn = 1,
+        ShiftDown = 2,
+        ControlDown = 4,
+        AltDown = 8,
+        LeftMouseButton = 16,
+        MiddleMouseButton = 32,
+        RightMouseButton = 64,
+    }
+
+    public enum CefMouseButtonType { Left, Middle, Right }
+
+    public sealed class CefMouseEvent
+    {
+        public int X { get; set; }
+        public int Y { get; set; }
+        public CefEventFlags Modifiers { get; set; }
+    }
+
+    public enum CefKeyEventType { RawKeyDown, KeyDown, KeyUp, Char }
+
+    public sealed class CefKeyEvent
+    {
+        public CefKeyEventType EventType { get; set; }
+        public int WindowsKeyCode { get; set; }
+        public CefEventFlags Modifiers { get; set; }
+    }
+
+    public abstract class CefKeyboardHandler
+    {
+        protected virtual bool OnKeyEvent(CefBrowser browser, CefKeyEvent keyEvent, IntPtr osEvent) { return false; }
+
+        internal bool KeyEvent(CefBrowser browser, CefKeyEvent keyEvent, IntPtr osEvent) { return OnKeyEvent(browser, keyEvent, osEvent); }
+    }
+
+    public abstract class CefFocusHandler
+    {
+        protected virtual void OnGotFocus(CefBrowser browser) { }
+
+        internal void GotFocus(CefBrowser browser) { OnGotFocus(browser); }
+    }
+
+    public enum CefJSDialogType { Alert, Confirm, Prompt }
+
+    public sealed class CefJSDialogCallback : IDisposable
+    {
+        internal bool Success { get; private set; }
+        internal string UserInput { get; private set; }
+
+        public void Continue(bool success, string userInput)
+        {
+            Success = success;
+            UserInput = userInput;
+        }
+
+        public void Dispose() { }
+    }
+
+    public abstract class CefJSDialogHandler
+    {
+        protected virtual bool OnJSDialog(CefBrowser browser, string originUrl, CefJSDialogType dialogType, string message_text, string default_prompt_text, CefJSDialogCallback callback, out bool suppress_message)
+        {
+            suppress_message = false;
+            return false;
+        }
+
+        protected virtual bool OnBeforeUnloadDialog(CefBrowser browser, string messageText, bool isReload, CefJSDialogCallback callback) { return false; }
+        protected virtual void OnResetDialogState(CefBrowser browser) { }
+        protected virtual void OnDialogClosed(CefBrowser browser) { }
+
+        internal bool JSDialog(CefBrowser browser, string originUrl, CefJSDialogType dialogType, string messageText, string defaultPromptText, CefJSDialogCallback callback, out bool suppressMessage)
+        {
+            return OnJSDialog(browser, originUrl, dialogType, messageText, defaultPromptText, callback, out suppressMessage);
+        }
+    }
+}

@@ -5,4 +5,4 @@ cd "$(dirname "$0")"
 dotnet build Browser.sln
 dotnet test tests/Tests.Net10/Tests.Net10.csproj --no-build
 cd tests/Tests.Net48/bin/Debug/net48
-MONO_IOMAP=all xvfb-run -a mono xunit.console.exe Tests.Net48.dll
+MONO_IOMAP=all xvfb-run -a mono xunit.console.exe Tests.Net48.exe

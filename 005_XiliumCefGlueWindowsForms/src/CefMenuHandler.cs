@@ -36,6 +36,7 @@ namespace Xilium.CefGlue.WindowsForms
             // The model arrives holding CEF's default entries; clearing it leaves only the entries
             // this handler adds.
             if (model.Count > 0) model.Clear();
+            commandItems.Clear();
             model.AddItem(GoBack, "返回");
             model.AddItem(GoForward, "前进");
             model.AddItem(Reload, "刷新");
@@ -167,10 +168,13 @@ namespace Xilium.CefGlue.WindowsForms
                         browser.GetMainFrame().ExecuteJavaScript("insertImage('" + escapedUrl + "')", browser.GetMainFrame().Url, 0);
                     }
                     return true;
-                // Returning false leaves unhandled ids, including the host menu's 1001-based ids,
-                // to CEF's default processing.
+                // A host menu entry runs its own click; other unhandled ids are left to CEF's
+                // default processing.
                 default:
-                    return false;
+                    CommandItem hostItem = commandItems.Find(c => c.id == commandId);
+                    if (hostItem == null) return false;
+                    webBrowser.InvokeIfRequired(hostItem.item.PerformClick);
+                    return true;
             }
         }
 

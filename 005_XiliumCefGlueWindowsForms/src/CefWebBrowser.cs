@@ -12,9 +12,118 @@ using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Reflection.Emit;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 
 namespace Xilium.CefGlue.WindowsForms
 {
+    /// <summary>
+    /// A WinForms control that hosts a browser: it creates the browser as a child of its own
+    /// window once that window exists, and hands the browser its handlers.
+    /// </summary>
+    public class CefWebBrowser : Control
+    {
+        private static bool _schemeRegistered;
+        private readonly CefClientConfig _config;
+        private CefWebTouchHandler _touchHandler;
+        private string _startUrl = "about:blank";
+
+        public CefWebBrowser() : this(new CefClientConfig())
+        {
+        }
+
+        public CefWebBrowser(CefClientConfig config)
+        {
+            _config = config;
+            Cookies = new List<CefCookie>();
+            DownloadHandler = new CefWebDownloadHandler(this);
+        }
+
+        public CefBrowser Browser { get; private set; }
+
+        /// <summary>The cookies of the current page, filled by ReadCookies.</summary>
+        public List<CefCookie> Cookies { get; private set; }
+
+        /// <summary>The download handler the browser uses; a caller may hand in its own, such as WebDownloadHandler.</summary>
+        public CefDownloadHandler DownloadHandler { get; set; }
+
+        public Form TopParent
+        {
+            get { return TopLevelControl as Form; }
+        }
+
+        /// <summary>The address shown: navigates at once when the browser exists, else when it is created.</summary>
+        public string StartUrl
+        {
+            get { return Browser == null ? _startUrl : Browser.GetMainFrame().Url; }
+            set
+            {
+                _startUrl = value;
+                if (Browser != null) Browser.GetMainFrame().LoadUrl(value);
+            }
+        }
+
+        public void Reload()
+        {
+            if (Browser != null) Browser.ReloadIgnoreCache();
+        }
+
+        public void ExecuteScript(string code)
+        {
+            if (Browser != null) Browser.GetMainFrame().ExecuteJavaScript(code, Browser.GetMainFrame().Url, 0);
+        }
+
+        /// <summary>Reads the current page's cookies into Cookies; completed runs once all are read.</summary>
+        public bool ReadCookies(EventHandler completed)
+        {
+            Cookies.Clear();
+            var visitor = new CefWebCookieVisitor(this);
+            visitor.ReadCookiesCompleted = completed;
+            return Browser != null && CefCookieManager.GetGlobal(null).VisitUrlCookies(Browser.GetMainFrame().Url, true, visitor);
+        }
+
+        public void InvokeIfRequired(Action action)
+        {
+            if (InvokeRequired) Invoke(action);
+            else action();
+        }
+
+        /// <summary>A key pressed in the page reaches the host as this control's KeyDown.</summary>
+        public void OnKeyboardEvent(KeyEventArgs e)
+        {
+            OnKeyDown(e);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (DesignMode || Browser != null) return;
+            if (!_schemeRegistered)
+            {
+                // ChromeRequestResourceHandler serves chrome:// addresses from the entry assembly.
+                _schemeRegistered = CefRuntime.RegisterSchemeHandlerFactory("chrome", null, new CefWebSchemeHandlerFactory());
+            }
+            var windowInfo = CefWindowInfo.Create();
+            windowInfo.SetAsChild(Handle, new CefRectangle(0, 0, Width, Height));
+            Browser = CefBrowserHost.CreateBrowserSync(windowInfo, new Controls.CefWebClient(this, _config), new CefBrowserSettings(), _startUrl);
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                _touchHandler = new CefWebTouchHandler(this);
+                _touchHandler.HookChromeWndProc(Handle);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _touchHandler != null) _touchHandler.Dispose();
+            if (disposing && Browser != null) Browser.GetHost().CloseBrowser(true);
+            base.Dispose(disposing);
+        }
+
+        internal sealed class DevToolsWebClient : DevToolsClient
+        {
+        }
+    }
+
     /// <summary>
     /// Carries the browser instance to event subscribers.
     /// </summary>

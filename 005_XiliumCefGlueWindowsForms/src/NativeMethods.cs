@@ -43,3 +43,13 @@ namespace Xilium.CefGlue.WindowsForms {
         SW_FORCEMINIMIZE = 11
     }
 }
+
+namespace Xilium.CefGlue.WindowsForms {
+    internal static class NativeMethods {
+        [DllImport("user32.dll", CharSet = CharSet.Ansi)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, int msg, int wParam, ref MessageDataStruct lParam);
+
+        [DllImport("user32.dll")]
+        public static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    }
+}

@@ -1,0 +1,68 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xilium.CefGlue;
+using Xilium.CefGlue.WindowsForms;
+using Xunit;
+
+namespace Tests
+{
+    public class DownloadTests
+    {
+        static DownloadEventArgs Download(string url, string dest, bool cancel = false)
+        {
+            var download = new HttpDownload();
+            var done = new ManualResetEvent(false);
+            DownloadEventArgs last = null;
+            download.OnDownloadEvent += args =>
+            {
+                if (cancel) download.CancelDownload();
+                if (args.Completed) { last = args; done.Set(); }
+            };
+            download.DownloadFile(url, dest);
+            Assert.True(done.WaitOne(30000));
+            return last;
+        }
+
+        [Fact]
+        public void HttpDownloadCompletesFailsAndCancels()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            using (var server = new LoopbackServer())
+            {
+                var done = Download(server.Url + "file", Path.Combine(dir, "a.bin"));
+                Assert.Equal((0, 100), (done.Code, done.ProgressPercentage));
+                Assert.Equal(LoopbackServer.File, File.ReadAllBytes(Path.Combine(dir, "a.bin")));
+
+                var missing = Download(server.Url + "missing", Path.Combine(dir, "b.bin"));
+                Assert.Equal(-1, missing.Code);
+                Assert.Contains("404", missing.Message);
+
+                var cancelled = Download(server.Url + "slow", Path.Combine(dir, "c.bin"), cancel: true);
+                Assert.Equal((-1, "用户取消"), (cancelled.Code, cancelled.Message));
+                Assert.Equal(new[] { "a.bin" }, Directory.GetFiles(dir).Select(Path.GetFileName).ToArray());
+            }
+        }
+
+        [Fact]
+        public void HandedInDownloadHandlerSavesIntoTheWorkingFolder()
+        {
+            var form = new Form();
+            var browser = new CefWebBrowser { StartUrl = "http://site/" };
+            form.Controls.Add(browser);
+            var handle = browser.Handle;
+            browser.DownloadHandler = new WebDownloadHandler(browser);
+            using (var server = new LoopbackServer())
+            {
+                CefDownloadItem item = null;
+                Dialogs.Answer(DialogResult.OK, () => item = browser.Browser.GetHost().StartDownload(server.Url + "file"));
+
+                Assert.True(item.IsComplete);
+                Assert.Equal(Path.GetFullPath("data.bin"), item.FullPath);
+                Assert.Equal(LoopbackServer.File, File.ReadAllBytes(item.FullPath));
+                File.Delete(item.FullPath);
+            }
+        }
+    }
+}

@@ -3,7 +3,7 @@ using System.Linq;
 using Xilium.CefGlue.Demo.Prints;
 using Common;
 using Xilium.CefGlue.Common;
-using Zenberex.QPYun.Contract.Data;
+using Xparts.QPYun.Contract.Data;
 using System.Data;
 using System.Windows.Forms;
 using XFrame.Util;

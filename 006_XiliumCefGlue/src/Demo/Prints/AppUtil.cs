@@ -52,7 +52,7 @@ namespace Xilium.CefGlue.Demo.Prints
             {
                 try
                 {
-                    string value = "http://203.0.113.10:10002/Hosting/SOADataGeter.svc";
+                    string value = ConfigurationManager.AppSettings["print.url"];
                     return value;
                 }
                 catch
@@ -141,7 +141,7 @@ namespace Xilium.CefGlue.Demo.Prints
             }
             set
             {
-                SaveConfig("Standby.URL", value);
+                SaveConfig("Standby.Url", value);
             }
         }
 
@@ -168,7 +168,7 @@ namespace Xilium.CefGlue.Demo.Prints
             }
             set
             {
-                SaveConfig("ThirdbyUrl.URL", value);
+                SaveConfig("ThirdbyUrl.Url", value);
             }
         }
 

@@ -404,7 +404,7 @@ namespace Xilium.CefGlue.Demo.Prints
         /// </summary>
         /// <param name="action">add/delete/edit/rename/setdefault/copyadd</param>
         /// <returns></returns>
-        public ResponsePacket PrintStyleOperation(string action,string typeid,string printerNamer, string rdlcid, string reportname, string rguid, byte[] filedata,int isdefault, string isview="")
+        public ResponsePacket PrintStyleOperation(string action,string typeid,string printerNamer, string rdlcid, string reportname, string rguid, byte[] filedata = null, int isdefault = 0, string isview="")
         {
             QPYunERPServerCaller erpCaller = new QPYunERPServerCaller(_c.ToInt(AppUtil.CurrentRentId), AppUtil.PrintSoaUrl);
             RequestPacket request = new RequestPacket("");

@@ -18,7 +18,8 @@ namespace Xilium.CefGlue.Demo
         /// <summary>Logs a call: the caller's name and phone, whether it was answered, and its recording.</summary>
         public static void EditXml(string phone, string cname, bool state, string soundid)
         {
-            var calls = GetSoundList() ?? NewList();
+            var calls = NewList();
+            if (File.Exists(LogFile)) calls.ReadXml(LogFile);
             calls.Rows.Add(cname, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), state ? "已接听" : "未接听", phone, soundid);
             Directory.CreateDirectory(Path.GetDirectoryName(LogFile));
             calls.WriteXml(LogFile, XmlWriteMode.WriteSchema);

@@ -67,10 +67,10 @@ namespace Tests
         public void Dispose() { _listener.Close(); }
     }
 
-    /// <summary>Answers the modal dialogs (message boxes) that an action opens on this thread; returns the last one's title.</summary>
+    /// <summary>Answers the modal dialogs that an action opens on this thread, after fill has filled them in; returns the last one's title.</summary>
     static class Dialogs
     {
-        public static string Answer(DialogResult answer, Action action)
+        public static string Answer(DialogResult answer, Action action, Action<Form> fill = null)
         {
             string title = null;
             using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -81,6 +81,7 @@ namespace Tests
                     {
                         if (!form.Modal) continue;
                         title = form.Text;
+                        if (fill != null) fill(form);
                         form.DialogResult = answer;
                     }
                 };
@@ -89,5 +90,24 @@ namespace Tests
             }
             return title;
         }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>The data-service replacement on the port that the tests' App.config names, over a fresh copy of its data file.</summary>
+    sealed class DemoService : IDisposable
+    {
+        readonly SOADataService.DataService _service;
+
+        public DemoService()
+        {
+            var data = System.IO.Path.GetTempFileName();
+            System.IO.File.Copy(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "soa-data.xml"), data, true);
+            _service = new SOADataService.DataService(data);
+            _service.Start(10102);
+        }
+
+        public void Dispose() { _service.Dispose(); }
     }
 }

@@ -51,9 +51,9 @@ namespace Xilium.CefGlue.Demo.CC301
             // play and stop button columns pass this check.
             if (e.ColumnIndex > 4)
             {
-                // Reads the hidden SOUNDID column by name, which holds the recording's file path
+                // Reads the hidden soundid column by name, which holds the recording's file path
                 // rather than an id.
-                string soundpath = _c.IfNull(Dgvlist["SOUNDID", e.RowIndex].Value);
+                string soundpath = _c.IfNull(Dgvlist["soundid", e.RowIndex].Value);
                 if (!string.IsNullOrEmpty(soundpath))
                 {
                     if (File.Exists(soundpath.Trim()))

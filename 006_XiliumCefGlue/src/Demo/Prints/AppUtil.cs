@@ -424,10 +424,11 @@ namespace Xilium.CefGlue.Demo.Prints
             try
             {
                 //修改exe.config
-                ConfigurationManager.AppSettings[key] = value;
                 System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 config.AppSettings.Settings[key].Value = value;
                 config.Save();
+                // The loaded settings are read-only; reloading them makes the saved value current.
+                ConfigurationManager.RefreshSection("appSettings");
 
                 return true;
             }

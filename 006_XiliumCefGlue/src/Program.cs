@@ -19,16 +19,25 @@ namespace Xilium.CefGlue.Demo
             Application.EnableVisualStyles();
             CefRuntime.Initialize(new DemoApp());
             var arguments = args.Skip(1).Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
+            Form screen;
             switch (args.FirstOrDefault())
             {
-                case "StyleList": Application.Run(new StyleList(arguments)); break;
-                case "PrintBillReport": Application.Run(new PrintBillReport(arguments)); break;
-                case "SoundList": Application.Run(new SoundList()); break;
+                case "StyleList": screen = new StyleList(arguments); break;
+                case "PrintBillReport": screen = new PrintBillReport(arguments); break;
+                case "SoundList": screen = new SoundList(); break;
                 default:
-                    var form = new Form { Text = AppUtil.DomainName, WindowState = FormWindowState.Maximized };
-                    form.Controls.Add(new Browser.WebBrowser { Dock = DockStyle.Fill, StartUrl = AppUtil.DomainName });
-                    Application.Run(form);
+                    screen = new Form { Text = AppUtil.DomainName, WindowState = FormWindowState.Maximized };
+                    screen.Controls.Add(new Browser.WebBrowser { Dock = DockStyle.Fill, StartUrl = AppUtil.DomainName });
                     break;
+            }
+            try
+            {
+                Application.Run(screen);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Mono reports a screen that closed and disposed itself while loading (a print
+                // screen once it has printed, or with its message) as disposed; it has ended.
             }
         }
 

@@ -231,7 +231,13 @@ namespace SOADataService
         {
             var list = new DataTable("table");
             foreach (var name in new[] { "reportid", "reportname", "isdefalutname", "rentid", "remarks", "printername" }) list.Columns.Add(name);
-            foreach (var r in styles) list.Rows.Add(r["reportid"], r["reportname"], (string)r["isdefault"] == "1" ? "是" : "否", r["rentid"], r["remarks"], r["printername"]);
+            // A tenant's own default style takes the place of the system's default.
+            var ownDefaults = styles.Where(r => (string)r["rentid"] != SystemRent && (string)r["isdefault"] == "1").Select(r => (string)r["flagid"]).ToList();
+            foreach (var r in styles)
+            {
+                var isDefault = (string)r["isdefault"] == "1" && ((string)r["rentid"] != SystemRent || !ownDefaults.Contains((string)r["flagid"]));
+                list.Rows.Add(r["reportid"], r["reportname"], isDefault ? "是" : "否", r["rentid"], r["remarks"], r["printername"]);
+            }
             return list;
         }
 

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Security.Permissions;
 using System.Windows.Threading;
 using Lierda.WPFHelper;
+using Xilium.CefGlue;
 
 namespace Browser.Main
 {
@@ -44,6 +45,9 @@ namespace Browser.Main
         protected override void OnStartup(StartupEventArgs e)
         {
             cracker.Cracker(5);
+            // The engine starts behind the licence check; the page's PeltaLinWindow.Close() closes the main window.
+            CefRuntime.Initialize(new BrowserApp());
+            PeltaLinCefV8Handler.CloseWindow = () => Dispatcher.Invoke(new Action(() => MainWindow.Close()));
             base.OnStartup(e);
             this.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(HandleAbnormal);
             
@@ -90,7 +94,13 @@ namespace Browser.Main
         }
 
 
-        
+        private sealed class BrowserApp : CefApp
+        {
+            protected override CefRenderProcessHandler GetRenderProcessHandler()
+            {
+                return new PeltaLinCefRenderProcessHandler();
+            }
+        }
     }
 
    

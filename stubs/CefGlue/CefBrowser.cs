@@ -1,9 +1,11 @@
 // Stand-in for the engine's browsers, hosts and frames (see CefRuntime.cs). A browser keeps its
 // navigation history and a script context per page; the host offers the entry points that drive
 // the client's handlers as the engine would: a right-click and a chosen menu command, a key
-// event, a JS dialog, a download and a permission request. Nothing is drawn.
+// event, a JS dialog, a download and a permission request. A windowless browser paints blank
+// frames through its render handler; nothing else is drawn.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Xilium.CefGlue
 {
@@ -15,6 +17,7 @@ namespace Xilium.CefGlue
         protected virtual CefKeyboardHandler GetKeyboardHandler() { return null; }
         protected virtual CefFocusHandler GetFocusHandler() { return null; }
         protected virtual CefPermissionHandler GetPermissionHandler() { return null; }
+        protected virtual CefRenderHandler GetRenderHandler() { return null; }
 
         internal CefContextMenuHandler ContextMenuHandler { get { return GetContextMenuHandler(); } }
         internal CefDownloadHandler DownloadHandler { get { return GetDownloadHandler(); } }
@@ -22,6 +25,7 @@ namespace Xilium.CefGlue
         internal CefKeyboardHandler KeyboardHandler { get { return GetKeyboardHandler(); } }
         internal CefFocusHandler FocusHandler { get { return GetFocusHandler(); } }
         internal CefPermissionHandler PermissionHandler { get { return GetPermissionHandler(); } }
+        internal CefRenderHandler RenderHandler { get { return GetRenderHandler(); } }
     }
 
     public struct CefPoint
@@ -42,6 +46,8 @@ namespace Xilium.CefGlue
 
     public sealed class CefBrowserSettings
     {
+        /// <summary>Frames a second that a windowless browser paints at most.</summary>
+        public int WindowlessFrameRate { get; set; }
     }
 
     public sealed class CefWindowInfo
@@ -54,11 +60,21 @@ namespace Xilium.CefGlue
         public string Name { get; private set; }
         public bool IsPopup { get; private set; }
         public CefRectangle Bounds { get; private set; }
+        public bool Windowless { get; private set; }
+        public bool TransparentPainting { get; private set; }
 
         public void SetAsChild(IntPtr parentHandle, CefRectangle rect)
         {
             ParentHandle = parentHandle;
             Bounds = rect;
+        }
+
+        /// <summary>The browser paints through the client's render handler instead of a window.</summary>
+        public void SetAsWindowless(IntPtr parentHandle, bool transparent)
+        {
+            ParentHandle = parentHandle;
+            Windowless = true;
+            TransparentPainting = transparent;
         }
 
         public void SetAsPopup(IntPtr parentHandle, string name)
@@ -143,6 +159,7 @@ namespace Xilium.CefGlue
         {
             _mainFrame.Url = _history[index];
             _mainFrame.CreateContext();
+            _host.Paint();
         }
     }
 
@@ -181,6 +198,32 @@ namespace Xilium.CefGlue
         }
 
         public void CloseBrowser(bool forceClose) { _browser.IsValid = false; }
+
+        /// <summary>A windowless browser's view changed size: it paints again.</summary>
+        public void WasResized() { Paint(); }
+
+        // A windowless browser paints its view through the render handler. The stand-in lays out
+        // no page: each frame is the blank page (white, or clear with transparent painting).
+        internal void Paint()
+        {
+            var handler = WindowInfo != null && WindowInfo.Windowless && _client != null ? _client.RenderHandler : null;
+            if (handler == null) return;
+            CefRectangle rect;
+            handler.ViewRect(_browser, out rect);
+            if (rect.Width <= 0 || rect.Height <= 0) return;
+            var frame = new byte[rect.Width * rect.Height * 4];
+            if (!WindowInfo.TransparentPainting) for (int i = 0; i < frame.Length; i++) frame[i] = 0xFF;
+            var buffer = Marshal.AllocHGlobal(frame.Length);
+            try
+            {
+                Marshal.Copy(frame, 0, buffer, frame.Length);
+                handler.Paint(_browser, CefPaintElementType.View, new[] { new CefRectangle(0, 0, rect.Width, rect.Height) }, buffer, rect.Width, rect.Height);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
+        }
 
         /// <summary>Gaining focus tells the focus handler; focusing a focused browser does not.</summary>
         public void SetFocus(bool focus)
@@ -308,6 +351,19 @@ namespace Xilium.CefGlue
         protected virtual void OnGotFocus(CefBrowser browser) { }
 
         internal void GotFocus(CefBrowser browser) { OnGotFocus(browser); }
+    }
+
+    public enum CefPaintElementType { View, Popup }
+
+    public abstract class CefRenderHandler
+    {
+        protected abstract void GetViewRect(CefBrowser browser, out CefRectangle rect);
+
+        protected abstract void OnPaint(CefBrowser browser, CefPaintElementType type, CefRectangle[] dirtyRects, IntPtr buffer, int width, int height);
+
+        internal void ViewRect(CefBrowser browser, out CefRectangle rect) { GetViewRect(browser, out rect); }
+
+        internal void Paint(CefBrowser browser, CefPaintElementType type, CefRectangle[] dirtyRects, IntPtr buffer, int width, int height) { OnPaint(browser, type, dirtyRects, buffer, width, height); }
     }
 
     public enum CefJSDialogType { Alert, Confirm, Prompt }

@@ -427,7 +427,7 @@ namespace Xilium.CefGlue.Demo.Prints
                 System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 config.AppSettings.Settings[key].Value = value;
                 config.Save();
-                // The loaded settings are read-only; reloading them makes the saved value current.
+                // Mono holds the loaded settings read-only; reloading them makes the saved value current.
                 ConfigurationManager.RefreshSection("appSettings");
 
                 return true;

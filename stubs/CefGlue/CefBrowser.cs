@@ -94,8 +94,6 @@ namespace Xilium.CefGlue
 
         public string Url { get; internal set; }
 
-        public CefBrowser Browser { get { return _browser; } }
-
         public void LoadUrl(string url) { _browser.Navigate(url); }
 
         /// <summary>Runs a script that is one call into the page's registered functions (see CefRuntime.Run).</summary>
@@ -117,7 +115,6 @@ namespace Xilium.CefGlue
 
     public sealed class CefBrowser
     {
-        private static int _lastId;
         private readonly List<string> _history = new List<string>();
         private int _index = -1;
         private readonly CefFrame _mainFrame;
@@ -127,12 +124,10 @@ namespace Xilium.CefGlue
         {
             _host = host;
             _mainFrame = new CefFrame(this);
-            Identifier = ++_lastId;
             IsPopup = isPopup;
             IsValid = true;
         }
 
-        public int Identifier { get; private set; }
         public bool IsPopup { get; private set; }
         public bool IsValid { get; internal set; }
         public bool HasDocument { get { return _mainFrame.Url != null; } }
@@ -183,11 +178,8 @@ namespace Xilium.CefGlue
         }
 
         public CefWindowInfo WindowInfo { get; private set; }
-        public CefClient Client { get { return _client; } }
         public bool HasDevTools { get; private set; }
         public bool HasFocus { get; private set; }
-
-        public CefBrowser GetBrowser() { return _browser; }
 
         // The stand-in opens no window of its own.
         public IntPtr GetWindowHandle() { return IntPtr.Zero; }

@@ -12,7 +12,6 @@ namespace Xilium.CefGlue
         public string Value { get; set; }
         public string Domain { get; set; }
         public string Path { get; set; }
-        public bool Secure { get; set; }
         public bool HttpOnly { get; set; }
     }
 

@@ -21,17 +21,14 @@ namespace Xilium.CefGlue
         public string OriginalUrl { get; private set; }
         public string SuggestedFileName { get; private set; }
         public string ContentDisposition { get; private set; }
-        public string MimeType { get; private set; }
         public string FullPath { get; private set; }
         public long TotalBytes { get; private set; }
         public long ReceivedBytes { get; private set; }
         public long CurrentSpeed { get; private set; }
         /// <summary>-1 while the size is unknown.</summary>
         public int PercentComplete { get { return TotalBytes > 0 ? (int)(ReceivedBytes * 100 / TotalBytes) : -1; } }
-        public bool IsInProgress { get; private set; }
         public bool IsComplete { get; private set; }
         public bool IsCanceled { get; private set; }
-        public bool IsValid { get { return true; } }
 
         internal static CefDownloadItem Start(CefBrowser browser, CefDownloadHandler handler, string url)
         {
@@ -47,11 +44,9 @@ namespace Xilium.CefGlue
             }
             item.Url = item._response.ResponseUri.ToString();
             item.TotalBytes = item._response.ContentLength;
-            item.MimeType = item._response.ContentType;
             item.ContentDisposition = item._response.Headers["Content-Disposition"];
             var name = item.ContentDisposition == null ? null : item.ContentDisposition.Split(new[] { "filename=" }, StringSplitOptions.None);
             item.SuggestedFileName = name != null && name.Length > 1 ? name[1].Trim('"', ' ', ';') : Path.GetFileName(item._response.ResponseUri.LocalPath);
-            item.IsInProgress = true;
             if (handler != null) handler.BeforeDownload(browser, item, item.SuggestedFileName, new CefBeforeDownloadCallback(item));
             if (item.FullPath == null) item.Cancel();
             return item;
@@ -81,7 +76,6 @@ namespace Xilium.CefGlue
                 return;
             }
             if (TotalBytes < 0) TotalBytes = ReceivedBytes;
-            IsInProgress = false;
             IsComplete = true;
             Updated();
             _response.Close();
@@ -91,7 +85,6 @@ namespace Xilium.CefGlue
         {
             if (IsComplete || IsCanceled) return;
             IsCanceled = true;
-            IsInProgress = false;
             _response.Close();
         }
 

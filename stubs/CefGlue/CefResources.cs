@@ -42,7 +42,6 @@ namespace Xilium.CefGlue
         public static CefRequest Create() { return new CefRequest(); }
 
         public string Url { get; set; }
-        public string Method { get; set; } = "GET";
         public CefResourceType ResourceType { get; set; }
 
         public string GetHeaderByName(string name) { return _headers[name]; }

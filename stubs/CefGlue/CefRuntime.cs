@@ -38,7 +38,7 @@ namespace Xilium.CefGlue
         private static readonly Dictionary<string, CefSchemeHandlerFactory> _schemeFactories = new Dictionary<string, CefSchemeHandlerFactory>(StringComparer.OrdinalIgnoreCase);
         private static readonly Regex NativeMember = new Regex(@"(?<path>[A-Za-z_$][\w$.]*)\s*=\s*function\s*\([^)]*\)\s*\{\s*native function (?<native>\w+)\s*\(");
 
-        public static CefApp App { get; private set; }
+        internal static CefApp App { get; private set; }
 
         /// <summary>Starts the engine with the host's app; the render process initialises WebKit at once.</summary>
         public static void Initialize(CefApp application)

@@ -88,9 +88,6 @@ namespace Xilium.CefGlue
             return _properties != null && _properties.TryGetValue(key, out value) ? value : null;
         }
 
-        /// <summary>The exception text the last call of this function reported, if any.</summary>
-        public string Exception { get; private set; }
-
         /// <summary>
         /// Calls the function's native handler under its name. Returns the handler's value when it
         /// handled the call, and null when it did not or when it reported an exception.
@@ -101,7 +98,6 @@ namespace Xilium.CefGlue
             CefV8Value returnValue;
             string exception;
             var handled = _handler.Call((string)_value, obj, arguments, out returnValue, out exception);
-            Exception = exception;
             return handled && exception == null ? returnValue : null;
         }
     }

@@ -4,6 +4,8 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Xilium.CefGlue;
 using Xilium.CefGlue.Common;
@@ -55,6 +57,17 @@ namespace Tests
             pager.RefreshData(2);
             Assert.Equal(2, grid.Rows.Count);
             Assert.Equal("rec0.wav", grid["soundid", 1].Value);
+
+            // A one-second silent recording for the first row: play starts it, stop ends it.
+            var wav = new MemoryStream();
+            var w = new BinaryWriter(wav);
+            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + 16000); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(16000); w.Write(new byte[16000]);
+            File.WriteAllBytes("rec1.wav", wav.ToArray());
+            var click = typeof(SoundList).GetMethod("Dgvlist_CellContentClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            click.Invoke(list, new object[] { grid, new DataGridViewCellEventArgs(grid.Columns["play"].Index, 0) });
+            click.Invoke(list, new object[] { grid, new DataGridViewCellEventArgs(grid.Columns["stop"].Index, 0) });
             list.Close();
         }
 

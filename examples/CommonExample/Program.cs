@@ -38,9 +38,3 @@ static void Print(string what, CefResponse response) =>
     Console.WriteLine($"{what}: {response.Status} {response.MimeType} length={response.Body.Length}" +
         (response.GetHeaderMap()["Content-Range"] is { } range ? $" Content-Range={range}" : "") +
         $" body=\"{Encoding.UTF8.GetString(response.Body)}\"");
-
-class FolderFormatter(string root) : IPathFormatter
-{
-    public string FormatPath(string filepath) => Path.Combine(root, filepath.TrimStart('~', '/'));
-    public string ToRelativePath(string absolutePath) => Path.GetRelativePath(root, absolutePath);
-}

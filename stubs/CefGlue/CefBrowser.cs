@@ -56,31 +56,24 @@ namespace Xilium.CefGlue
 
         public static CefWindowInfo Create() { return new CefWindowInfo(); }
 
-        public IntPtr ParentHandle { get; private set; }
-        public string Name { get; private set; }
+        // The stand-in opens no window, so a parent window, bounds and name are not kept.
         public bool IsPopup { get; private set; }
-        public CefRectangle Bounds { get; private set; }
         public bool Windowless { get; private set; }
         public bool TransparentPainting { get; private set; }
 
         public void SetAsChild(IntPtr parentHandle, CefRectangle rect)
         {
-            ParentHandle = parentHandle;
-            Bounds = rect;
         }
 
         /// <summary>The browser paints through the client's render handler instead of a window.</summary>
         public void SetAsWindowless(IntPtr parentHandle, bool transparent)
         {
-            ParentHandle = parentHandle;
             Windowless = true;
             TransparentPainting = transparent;
         }
 
         public void SetAsPopup(IntPtr parentHandle, string name)
         {
-            ParentHandle = parentHandle;
-            Name = name;
             IsPopup = true;
         }
     }

@@ -8,12 +8,6 @@ namespace Tests
 {
     public class LocalResourceTests
     {
-        sealed class FolderFormatter(string root) : IPathFormatter
-        {
-            public string FormatPath(string filepath) => Path.IsPathRooted(filepath) ? filepath : Path.Combine(root, filepath.TrimStart('~', '/'));
-            public string ToRelativePath(string absolutePath) => Path.GetRelativePath(root, absolutePath);
-        }
-
         readonly string _root = Directory.CreateTempSubdirectory("local").FullName;
 
         CefResponse Get(string url, string range = null)

@@ -12,15 +12,12 @@ namespace Browser.Main
     /// </summary>
     public partial class ScreenControl : UserControl
     {
-        private readonly IndexWindow _index;
-
         public ScreenControl(IndexWindow index)
         {
             InitializeComponent();
-            _index = index;
         }
 
-        // The screen's number: the last digit of its name, or 10 on for the letters A, B, ...
+        // The screen's number: the last digit of its name, or 10, 11, ... for the letters A, B, ...
         private int ScreenId
         {
             get

@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 namespace Xilium.CefGlue.WPF
 {
     /// <summary>
-    /// 函数 WPF 浏览器控件：无窗口浏览器把每一帧画进 WriteableBitmap
+    /// WPF 浏览器控件：无窗口浏览器把每一帧画进 WriteableBitmap
     /// </summary>
     public class WpfCefBrowser : ContentControl
     {

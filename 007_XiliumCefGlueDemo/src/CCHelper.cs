@@ -25,12 +25,11 @@ namespace Xilium.CefGlue.Demo
             calls.WriteXml(LogFile, XmlWriteMode.WriteSchema);
         }
 
-        /// <summary>The logged calls, newest first, with the columns NAME, CDATE, STATE, PHONE and SOUNDID; null before the first call.</summary>
+        /// <summary>The logged calls, newest first, with the columns NAME, CDATE, STATE, PHONE and SOUNDID; empty before the first call.</summary>
         public static DataTable GetSoundList()
         {
-            if (!File.Exists(LogFile)) return null;
             var logged = NewList();
-            logged.ReadXml(LogFile);
+            if (File.Exists(LogFile)) logged.ReadXml(LogFile);
             var calls = logged.Clone();
             for (int i = logged.Rows.Count - 1; i >= 0; i--) calls.ImportRow(logged.Rows[i]);
             return calls;

@@ -12,7 +12,6 @@ namespace Xilium.CefGlue
         public string Value { get; set; }
         public string Domain { get; set; }
         public string Path { get; set; }
-        public bool HttpOnly { get; set; }
     }
 
     public abstract class CefCookieVisitor
@@ -57,8 +56,7 @@ namespace Xilium.CefGlue
         {
             var uri = new Uri(url);
             return VisitMatching(visitor, c =>
-                (includeHttpOnly || !c.HttpOnly)
-                && (uri.Host.Equals(c.Domain.TrimStart('.'), StringComparison.OrdinalIgnoreCase) || uri.Host.EndsWith("." + c.Domain.TrimStart('.'), StringComparison.OrdinalIgnoreCase))
+                (uri.Host.Equals(c.Domain.TrimStart('.'), StringComparison.OrdinalIgnoreCase) || uri.Host.EndsWith("." + c.Domain.TrimStart('.'), StringComparison.OrdinalIgnoreCase))
                 && uri.AbsolutePath.StartsWith(c.Path, StringComparison.Ordinal));
         }
 

@@ -30,7 +30,6 @@ namespace Xilium.CefGlue
         internal CefMediaAccessPermissionTypes Allowed { get; private set; }
 
         public void Continue(CefMediaAccessPermissionTypes allowedPermissions) { Allowed = allowedPermissions; }
-        public void Cancel() { Allowed = CefMediaAccessPermissionTypes.None; }
         public void Dispose() { }
     }
 

@@ -21,7 +21,6 @@ namespace Xilium.CefGlue
     public class CefCallback : IDisposable
     {
         public void Continue() { }
-        public void Cancel() { }
         public void Dispose() { }
     }
 
@@ -38,8 +37,6 @@ namespace Xilium.CefGlue
     public sealed class CefRequest
     {
         private readonly NameValueCollection _headers = new NameValueCollection(StringComparer.OrdinalIgnoreCase);
-
-        public static CefRequest Create() { return new CefRequest(); }
 
         public string Url { get; set; }
         public CefResourceType ResourceType { get; set; }

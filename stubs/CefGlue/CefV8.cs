@@ -53,20 +53,16 @@ namespace Xilium.CefGlue
         public static CefV8Value CreateBool(bool value) { return new CefV8Value(Kind.Bool, value); }
         public static CefV8Value CreateInt(int value) { return new CefV8Value(Kind.Int, value); }
         public static CefV8Value CreateDouble(double value) { return new CefV8Value(Kind.Double, value); }
-        public static CefV8Value CreateDate(DateTime value) { return new CefV8Value(Kind.Date, value); }
         public static CefV8Value CreateString(string value) { return new CefV8Value(Kind.String, value); }
         public static CefV8Value CreateObject() { return new CefV8Value(Kind.Object, null); }
         public static CefV8Value CreateFunction(string name, CefV8Handler handler) { return new CefV8Value(Kind.Function, name, handler); }
 
-        public bool IsUndefined { get { return _kind == Kind.Undefined; } }
-        public bool IsNull { get { return _kind == Kind.Null; } }
         public bool IsBool { get { return _kind == Kind.Bool; } }
         public bool IsInt { get { return _kind == Kind.Int; } }
         // As in a script engine, an integer is a double too.
         public bool IsDouble { get { return _kind == Kind.Double || _kind == Kind.Int; } }
         public bool IsDate { get { return _kind == Kind.Date; } }
         public bool IsString { get { return _kind == Kind.String; } }
-        public bool IsObject { get { return _kind == Kind.Object || _kind == Kind.Function; } }
         public bool IsFunction { get { return _kind == Kind.Function; } }
 
         public bool GetBoolValue() { return _kind == Kind.Bool && (bool)_value; }

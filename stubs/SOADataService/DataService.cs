@@ -193,7 +193,7 @@ namespace SOADataService
                     added["flagid"] = operation == "add" ? p("flagid") : style["flagid"];
                     added["reportname"] = operation == "add" ? p("reportname") : p("reportname") + "(复制)";
                     added["reports"] = operation == "add" ? p("filedata") : style["reports"];
-                    added["printername"] = operation == "add" ? "" : p("printername");
+                    added["printername"] = operation == "add" ? "" : style["printername"];
                     added["remarks"] = "";
                     added["isdefault"] = "0";
                     added["rentid"] = p("rentid");

@@ -4,6 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -23,10 +24,19 @@ namespace Tests
         [Fact]
         public void ProgramStartsAScreenFromItsArguments()
         {
-            using (var demo = Process.Start(new ProcessStartInfo("mono", "Xilium.CefGlue.Demo.exe SoundList") { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }))
+            // StyleList, opened with its arguments, asks the data service that the demo's own settings name for the bill type's styles.
+            var settings = ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Xilium.CefGlue.Demo.exe")).AppSettings.Settings;
+            var service = new HttpListener();
+            service.Prefixes.Add(new Uri(settings["print.url"].Value).GetLeftPart(UriPartial.Authority) + "/");
+            service.Start();
+            using (var demo = Process.Start(new ProcessStartInfo("mono", "Xilium.CefGlue.Demo.exe StyleList flagid=sale orderid=2 isencrypt=0") { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }))
             {
-                Assert.False(demo.WaitForExit(4000));
+                var call = service.GetContextAsync();
+                var body = call.Wait(15000) ? new StreamReader(call.Result.Request.InputStream).ReadToEnd() : "";
                 demo.Kill();
+                service.Close();
+                Assert.Contains("PrintAction.GetPrintStyleList", body);
+                Assert.Contains("sale", body);
             }
         }
 
@@ -66,8 +76,11 @@ namespace Tests
             w.Write(Encoding.ASCII.GetBytes("data")); w.Write(16000); w.Write(new byte[16000]);
             File.WriteAllBytes("rec1.wav", wav.ToArray());
             var click = typeof(SoundList).GetMethod("Dgvlist_CellContentClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            var player = typeof(CCHelper).GetField("_player", BindingFlags.NonPublic | BindingFlags.Static);
             click.Invoke(list, new object[] { grid, new DataGridViewCellEventArgs(grid.Columns["play"].Index, 0) });
+            Assert.Equal("rec1.wav", ((System.Media.SoundPlayer)player.GetValue(null)).SoundLocation);
             click.Invoke(list, new object[] { grid, new DataGridViewCellEventArgs(grid.Columns["stop"].Index, 0) });
+            Assert.Null(player.GetValue(null));
             list.Close();
         }
 
@@ -89,6 +102,10 @@ namespace Tests
         public void AddCallWithoutAServiceLogsTheFailure()
         {
             File.Delete(Calls);
+            var log = FrmHelper.CurrLogPath + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            File.Delete(log);
+            Assert.Equal(0, CCBll.GetCallCount());
+            Assert.False(File.Exists(log));
             AppUtil.BarCodeSoaUrl = ConfigurationManager.AppSettings["print_soa.url"];
             CCBll.AddCall("13800000001", "rec.wav");
             Assert.Equal("Unknown", (string)CCBll.GetCalls(10).Rows[0]["NAME"]);

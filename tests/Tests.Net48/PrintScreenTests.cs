@@ -43,13 +43,13 @@ namespace Tests
                 Assert.Equal(new[] { "系统样式", "私有样式" }, Rows(list, 3));
                 Assert.Equal(new[] { "", "Office-Printer" }, Rows(list, 5));
 
-                Click(list, "btnEditName", 1, f => { if (f is StyleName) ((StyleName)f).ReportName = "门店样式"; });
-                Assert.Equal("门店样式", Rows(list, 1)[1]);
+                Click(list, "btnEditName", 1, f => { if (f is StyleName) { ((StyleName)f).ReportName = "门店样式"; ((StyleName)f).PrinterName = "门店打印机"; } });
+                Assert.Equal(("门店样式", "门店打印机"), (Rows(list, 1)[1], Rows(list, 5)[1]));
                 Click(list, "btnDefault", 1);
                 Assert.Equal(new[] { "否", "是" }, Rows(list, 2));
-                Click(list, "btnCopyAdd", 0);
+                Click(list, "btnCopyAdd", 1);
                 Assert.Equal(new[] { "1", "2", "4" }, Rows(list, 0));
-                Assert.Equal(("销售单标准样式(复制)", "私有样式"), (Rows(list, 1)[2], Rows(list, 3)[2]));
+                Assert.Equal(("门店样式(复制)", "私有样式", "门店打印机"), (Rows(list, 1)[2], Rows(list, 3)[2], Rows(list, 5)[2]));
 
                 Click(list, "btnDelete", 0);
                 Assert.Equal(3, Grid(list).Rows.Count);

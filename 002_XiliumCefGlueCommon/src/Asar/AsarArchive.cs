@@ -1,7 +1,6 @@
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 using System.Text.Json;
 
@@ -26,8 +25,6 @@ public class AsarArchive
         AddFiles(header.RootElement, "", dataStart);
         Bytes = archive;
     }
-
-    public static AsarArchive Read(string path) => new(File.ReadAllBytes(path));
 
     private void AddFiles(JsonElement folder, string prefix, int dataStart)
     {

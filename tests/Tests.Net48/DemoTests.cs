@@ -20,6 +20,7 @@ namespace Tests
     public class DemoTests
     {
         static readonly string Calls = FrmHelper.CurrAppStartupPath + "CC301/calls.xml";
+        static string TodaysLog => FrmHelper.CurrLogPath + DateTime.Now.ToString("yyyyMMdd") + ".log";
 
         [Fact]
         public void ProgramStartsAScreenFromItsArguments()
@@ -102,10 +103,9 @@ namespace Tests
         public void AddCallWithoutAServiceLogsTheFailure()
         {
             File.Delete(Calls);
-            var log = FrmHelper.CurrLogPath + DateTime.Now.ToString("yyyyMMdd") + ".log";
-            File.Delete(log);
+            File.Delete(TodaysLog);
             Assert.Equal(0, CCBll.GetCallCount());
-            Assert.False(File.Exists(log));
+            Assert.False(File.Exists(TodaysLog));
             AppUtil.BarCodeSoaUrl = ConfigurationManager.AppSettings["print_soa.url"];
             CCBll.AddCall("13800000001", "rec.wav");
             Assert.Equal("Unknown", (string)CCBll.GetCalls(10).Rows[0]["NAME"]);
@@ -123,7 +123,7 @@ namespace Tests
             Assert.Equal("http://127.0.0.1:9/standby", saved);
 
             Assert.ThrowsAny<Exception>(() => AppUtil.ThirdbyUrl = "http://127.0.0.1:9/third");
-            var log = File.ReadAllText(FrmHelper.CurrLogPath + DateTime.Now.ToString("yyyyMMdd") + ".log");
+            var log = File.ReadAllText(TodaysLog);
             Assert.Contains("key:ThirdbyUrl.Url", log);
             Assert.Contains("AppUtil.SaveConfig", log);
         }

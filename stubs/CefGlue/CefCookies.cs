@@ -47,8 +47,8 @@ namespace Xilium.CefGlue
         }
 
         /// <summary>
-        /// Visits every cookie. Returns false where there is none to visit, so that no visitor
-        /// waits for a call that does not come.
+        /// Visits every cookie. As in the engine, the visit starts (true) whether or not there is a
+        /// cookie to visit; where there is none, Visit is never called.
         /// </summary>
         public bool VisitAllCookies(CefCookieVisitor visitor) { return VisitMatching(visitor, c => true); }
 
@@ -71,7 +71,7 @@ namespace Xilium.CefGlue
                 if (delete) lock (_cookies) _cookies.Remove(cookies[i]);
                 if (!more) break;
             }
-            return cookies.Count > 0;
+            return true;
         }
     }
 }

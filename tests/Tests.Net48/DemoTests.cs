@@ -116,6 +116,7 @@ namespace Tests
         public void SettingsAreReadAndSaved()
         {
             Assert.Equal("http://home.example/login", AppUtil.DomainName);
+            Assert.Equal("http://127.0.0.1:9/first", AppUtil.FirstUrl);
             Assert.Equal(ConfigurationManager.AppSettings["print.url"], AppUtil.PrintSoaUrl);
 
             AppUtil.StandbyUrl = "http://127.0.0.1:9/standby";
@@ -128,11 +129,20 @@ namespace Tests
             Assert.Contains("AppUtil.SaveConfig", log);
         }
 
+        sealed class CookieEraser : CefCookieVisitor
+        {
+            protected override bool Visit(CefCookie cookie, int count, int total, out bool delete) { delete = true; return true; }
+        }
+
         [Fact]
         public void TokenComesFromTheBrowsersCookiesOrTheLocalLogin()
         {
             AppUtil.LocalOrWeb = 0;
-            Assert.Equal("", AppUtil.Token);
+            // With no cookie at all, the token is empty and the read ends.
+            CefCookieManager.GetGlobal(null).VisitAllCookies(new CookieEraser());
+            var empty = System.Threading.Tasks.Task.Run(() => AppUtil.Token);
+            Assert.True(empty.Wait(10000));
+            Assert.Equal("", empty.Result);
             CefCookieManager.GetGlobal(null).SetCookie("http://erp.example/", new CefCookie { Name = "TT", Value = "cookie-token" });
             Assert.Equal("cookie-token", AppUtil.Token);
 

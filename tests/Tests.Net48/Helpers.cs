@@ -95,13 +95,17 @@ namespace Tests
 
 namespace Tests
 {
-    /// <summary>The data-service replacement on the port that the tests' App.config names, over a fresh copy of its data file.</summary>
+    /// <summary>
+    /// The data-service replacement on the port that the tests' App.config names, over a fresh copy of its data file;
+    /// the browser holds a session cookie, as after a login, so that the screens' cookie reads find a cookie store to visit.
+    /// </summary>
     sealed class DemoService : IDisposable
     {
         readonly SOADataService.DataService _service;
 
         public DemoService()
         {
+            Xilium.CefGlue.CefCookieManager.GetGlobal(null).SetCookie("http://erp.example/", new Xilium.CefGlue.CefCookie { Name = "session", Value = "1" });
             var data = System.IO.Path.GetTempFileName();
             System.IO.File.Copy(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "soa-data.xml"), data, true);
             _service = new SOADataService.DataService(data);

@@ -100,6 +100,15 @@ namespace Tests
                 Assert.Equal((1, "200", "token"), (AppUtil.LocalOrWeb, AppUtil.CurrentRentId, AppUtil.LocalToken));
                 other.Close();
                 AppUtil.LocalOrWeb = 0;
+
+                // Without a parameter id the screen says so and closes once it is shown.
+                query["parameterid"] = "";
+                StyleList unqueried = null;
+                Assert.NotNull(Dialogs.Answer(DialogResult.OK, () => unqueried = new StyleList(query)));
+                Assert.False(unqueried.IsDisposed);
+                Application.Run(unqueried);
+                Assert.True(unqueried.IsDisposed);
+                Assert.Equal(0, AppUtil.LocalOrWeb);
             }
         }
 

@@ -18,7 +18,7 @@ namespace Xilium.CefGlue.Demo
 		VK_NUMLOCK = 0x90,
 		VK_SCROLL  = 0x91,
         VK_CAPITAL = 0x14,
-        VK_A=62
+        VK_A=0x41
 	}
     /// <summary>
     /// Windows API

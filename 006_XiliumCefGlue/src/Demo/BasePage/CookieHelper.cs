@@ -8,7 +8,7 @@ namespace Xilium.CefGlue.Demo.BasePage
         public static string GetCookieValue(string name)
         {
             var visitor = new WebCookieVisitor(null);
-            // The visit reports whether it began; with no cookie at all nothing is visited and nothing is waited for.
+            // The visit reports whether it began; with no cookie at all nothing is visited, and the wait ends at its limit.
             if (CefCookieManager.GetGlobal(null).VisitAllCookies(visitor))
             {
                 visitor.WaitForAllCookies();

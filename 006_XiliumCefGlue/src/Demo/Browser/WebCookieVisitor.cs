@@ -23,13 +23,13 @@ namespace Xilium.CefGlue.Demo.Browser
 
         protected override bool Visit(CefCookie cookie, int count, int total, out bool delete)
         {
-            // A repeated name is stored under name_domain; a third copy on the same domain gets a
-            // random suffix of 0 to 998, which can itself collide and throw.
+            // A repeated name is stored under name_domain; a third copy on the same domain gets the
+            // number of values stored so far as its suffix, which no earlier key holds.
             if (values.ContainsKey(cookie.Name.ToLower()))
             {
                 if (values.ContainsKey(cookie.Name.ToLower()+"_"+cookie.Domain))
                 {
-                    values.Add(cookie.Name.ToLower() + "_" + cookie.Domain+"_"+new Random().Next(999).ToString(), cookie.Value);
+                    values.Add(cookie.Name.ToLower() + "_" + cookie.Domain+"_"+values.Count.ToString(), cookie.Value);
                 }
                 else {
                     values.Add(cookie.Name.ToLower() + "_" + cookie.Domain, cookie.Value);
@@ -40,7 +40,7 @@ namespace Xilium.CefGlue.Demo.Browser
                 values.Add(cookie.Name.ToLower(), cookie.Value);
             }
             // count is zero-based, so the last cookie has index total-1; if there are no cookies
-            // Visit never runs and the wait never ends.
+            // Visit never runs, and the wait ends at its time limit.
             if (count == total - 1) gotAllCookies.Set();
             delete = false;
             return true;
@@ -48,8 +48,9 @@ namespace Xilium.CefGlue.Demo.Browser
 
         public void WaitForAllCookies()
         {
-            // Blocks with no timeout until the last cookie has been visited.
-            gotAllCookies.WaitOne();
+            // Blocks until the last cookie has been visited, or for at most a second when no
+            // cookie comes.
+            gotAllCookies.WaitOne(1000);
         }
     }
 }

@@ -105,6 +105,10 @@ namespace Xilium.CefGlue.Demo.Prints
                 try
                 {
                     string value = ConfigurationManager.AppSettings["First.Url"];
+                    if (!string.IsNullOrEmpty(value.Trim()))
+                    {
+                        return value;
+                    }
                     return "http://203.0.113.11";
                 }
                 catch
@@ -192,7 +196,7 @@ namespace Xilium.CefGlue.Demo.Prints
                 }
                 catch
                 {
-                    return "";
+                    return "http://192.168.1.7";
                 }
             }
             set
@@ -244,8 +248,8 @@ namespace Xilium.CefGlue.Demo.Prints
                     {
                         return CustomHomeSize;
                     }
-                    string value = "0";
-                    return value;
+                    string value = ConfigurationManager.AppSettings["homeSize"];
+                    return string.IsNullOrEmpty(value) ? "0" : value;
 
                 }
                 catch

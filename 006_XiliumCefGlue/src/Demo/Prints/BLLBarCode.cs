@@ -152,6 +152,10 @@ namespace Xilium.CefGlue.Demo.Prints
                     nextVer = _c.IfNull(resp.GetResultItemValue("version"));
                     description = _c.IfNull(resp.GetResultItemValue("url"));
                 }
+                else
+                {
+                    throw new Exception(resp.Message);
+                }
                 if (nextVer.Trim().Equals(cuuVer.Trim(), StringComparison.CurrentCultureIgnoreCase))
                 {
                     arr[0] = "N";

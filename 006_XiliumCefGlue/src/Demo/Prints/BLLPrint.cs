@@ -102,7 +102,7 @@ namespace Xilium.CefGlue.Demo.Prints {
                     //datetime格式为千年虫的格式时给予处理，没有秒，一旦传输到SQL会丢失时间
                     if(datetime_str.Length == 0 || datetime_str.Length < 11) {
                         DateTime datetime_val = _c.ToDateTime(response.GetResultItemValue("date"));
-                        date = datetime_val.ToString("yyyyMMdd");
+                        date = datetime_val.ToString("yyyyMMddHHmmss");
                     } else {
                         date = response.GetStringItemValue("date");
                     }

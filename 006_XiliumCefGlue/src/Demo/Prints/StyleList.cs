@@ -43,9 +43,11 @@ namespace Xilium.CefGlue.Demo.Prints
                 if (string.IsNullOrEmpty(ParameterId))
                 {
                     MessageBox.Show("请先查询！");
-                    // Close from the constructor runs before the form is shown, so the rest of
-                    // construction still runs with an empty ParameterId.
-                    this.Close();
+                    // The form has no window yet, so it closes as soon as it is shown, and loads no
+                    // styles.
+                    this.Load -= StyleList_Load;
+                    this.Shown += btnClose_Click;
+                    return;
                 }
                 AppUtil.CurrentRentId = args["rentid"]._IfNull();
                 AppUtil.CurrentChainId = args["chainid"]._IfNull();
@@ -307,6 +309,10 @@ namespace Xilium.CefGlue.Demo.Prints
                         {
                             Bindata();
                         }
+                    }
+                    else
+                    {
+                        frmname.Dispose();
                     }
                 }
             }

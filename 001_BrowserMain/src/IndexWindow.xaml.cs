@@ -113,7 +113,7 @@ namespace Browser.Main
                                 ScreenControl screen = control as ScreenControl;
                                 //获取键值对中value的值
                                 string buildValue = screen.name_label.Content.ToString();
-                                char ccVal = buildValue.ToCharArray()[0];
+                                char ccVal = buildValue.ToCharArray()[buildValue.Length - 1];
                                 int id;
                                 //获取xaml布局文件中的最后一个数字或最后一个字母
                                 if (ccVal >= 65 && ccVal <= 90)
@@ -151,7 +151,7 @@ namespace Browser.Main
                                         screen.cb_open_screen.IsChecked = true;
                                     }
                                 }
-                                if (id >= 10 && buildValue.Substring(buildValue.Length - 1, 1) == System.Windows.Forms.Keys.A.ToString())
+                                if (id >= 10 && buildValue.Substring(buildValue.Length - 1, 1) == key.ToString())
                                 {
                                     if (screen.cb_open_screen.IsChecked == true)
                                     {
@@ -326,7 +326,7 @@ namespace Browser.Main
                             ScreenControl screen = control as ScreenControl;
                             //获取键值对中value的值
                             string buildValue = screen.name_label.Content.ToString();
-                            char ccVal = buildValue.ToCharArray()[0];
+                            char ccVal = buildValue.ToCharArray()[buildValue.Length - 1];
                             int id;
                             //获取xaml布局文件中的最后一个数字或最后一个字母
                             if (ccVal >= 65 && ccVal <= 90)
@@ -375,12 +375,12 @@ namespace Browser.Main
                 CopyScreen.browserContainer.Source = args.bitmap;
             }
             //vj取流
-            if (Xilium.CefGlue.WPF.WpfCefBrowser.vjFlag_conn && pipeServer != null && pipeServer.IsConnected)
+            // Only a frame of the size fixed for the sender when streaming started is sent.
+            if (Xilium.CefGlue.WPF.WpfCefBrowser.vjFlag_conn && pipeServer != null && pipeServer.IsConnected && args.bitmap.PixelWidth == SpoutWidth && args.bitmap.PixelHeight == SpoutHeight)
             {
-                // Each frame is sent as four bytes per pixel at the browser's current size, so
-                // 1280 x 800 gives 4,096,000 bytes. The copy and the write both depend on
-                // args.buffer holding at least that many bytes.
-                int iLen = (int)(browser.Width * browser.Height) * 4;
+                // Each frame is sent as four bytes per pixel at that size, so 1280 x 800 gives
+                // 4,096,000 bytes, which is the size of the frame's buffer.
+                int iLen = SpoutWidth * SpoutHeight * 4;
                 byte[] buffer = new byte[iLen];
                 Marshal.Copy(args.buffer, buffer, 0, iLen);
                 pipeServer.Write(buffer, 0, iLen);
@@ -771,7 +771,7 @@ namespace Browser.Main
                             ScreenControl screen = control as ScreenControl;
                             //获取键值对中value的值
                             string buildValue = screen.name_label.Content.ToString();
-                            char ccVal = buildValue.ToCharArray()[0];
+                            char ccVal = buildValue.ToCharArray()[buildValue.Length - 1];
                             int id;
                             //获取xaml布局文件中的最后一个数字或最后一个字母
                             if (ccVal >= 65 && ccVal <= 90)
@@ -792,12 +792,12 @@ namespace Browser.Main
                 }
 
                 // The ScLaunch value read before the checkboxes were cleared is written back to
-                // both the in-memory and the saved configuration. This keeps the autostart screen
-                // selection from being lost while streaming.
-                System.Configuration.ConfigurationManager.AppSettings["ScLaunch"] = ScOpenConf;
+                // the saved configuration, and the loaded settings are reloaded from it. This keeps
+                // the autostart screen selection from being lost while streaming.
                 Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 cfa.AppSettings.Settings["ScLaunch"].Value = ScOpenConf;
                 cfa.Save();
+                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
 
                 foreach (var control in virtualconfig_panel.virtual_menu.Children)
                 {

@@ -80,7 +80,7 @@ namespace Browser.Main
                 }
                 else
                 {
-                    IndexWindow.CopyScreen.Left = IndexWindow.sc[0].Bounds.Width - IndexWindow.CopyScreen.Width;
+                    IndexWindow.CopyScreen.Left = IndexWindow.sc[0].Bounds.Width - Swidth.Value;
                 }
                 IndexWindow.CopyScreen.Top = 0;
 

@@ -57,7 +57,11 @@ namespace Browser.Main.AppSetting
                 allScreenConfiguration = allScreenConfiguration + soloConfiguration;
             }
 
-            ConfigurationManager.AppSettings["ScreenSetting"] = allScreenConfiguration;
+            // The loaded settings are read-only: the defaults are saved, and the settings reloaded.
+            Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            cfa.AppSettings.Settings["ScreenSetting"].Value = allScreenConfiguration;
+            cfa.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         /// <summary>
@@ -133,14 +137,12 @@ namespace Browser.Main.AppSetting
                 AllScreenConfiguration = AllScreenConfiguration + a+",";
             }
 
-            ConfigurationManager.AppSettings["ScreenSetting"] = AllScreenConfiguration;
-
-
-            // Saves to the exe-level configuration file.
+            // Saves to the exe-level configuration file, then reloads the read-only loaded settings.
             Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             cfa.AppSettings.Settings["ScreenSetting"].Value = AllScreenConfiguration;
             cfa.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         /**
@@ -165,13 +167,11 @@ namespace Browser.Main.AppSetting
                 if (startScreen[i] == '1') backScreen += "1";
                 else backScreen += "0";
             }
-            ConfigurationManager.AppSettings["ScLaunch"] = backScreen;
-
-
             Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             cfa.AppSettings.Settings["ScLaunch"].Value = backScreen;
             cfa.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         public bool IsScLaunch(int ScreenNum) {
@@ -184,17 +184,16 @@ namespace Browser.Main.AppSetting
          *虚拟屏幕配置文件
          */
         public string AppVirtualSettingRead(string ScreenName, String property) {
-            // Each record is name, vx, vy, vw, vh, trans. IndexOf finds the first field equal to
-            // the name, and /6 maps it to the start of its record, so a name equal to an earlier
-            // field value resolves to that record. A missing name gives -1, and -1 / 6 is 0, so
-            // the first record is used.
+            // Each record is name, vx, vy, vw, vh, trans. The name is looked up among the name
+            // fields alone, so it finds its own record. A missing name gives -1, and the first
+            // record is used.
             string[] array = ConfigurationManager.AppSettings["VirtualScreenSetting"].Split(',');
             ArrayList al = new ArrayList(array);
             //去掉最后一个没用的值
             al.RemoveAt(array.Length - 1);
             string value = "";
 
-            int position = al.IndexOf(ScreenName)/6;
+            int position = Math.Max(0, al.ToArray().Where((field, i) => i % 6 == 0).ToList().IndexOf(ScreenName));
 
             switch (property) {
                 case "nameBox":
@@ -227,7 +226,7 @@ namespace Browser.Main.AppSetting
 
             // This uses the same lookup as AppVirtualSettingRead, so a missing name also falls
             // back to the first record.
-            int position = al.IndexOf(ScreenName)/6;
+            int position = Math.Max(0, al.ToArray().Where((field, i) => i % 6 == 0).ToList().IndexOf(ScreenName));
 
             switch (property)
             {
@@ -256,13 +255,11 @@ namespace Browser.Main.AppSetting
                 AllScreenConfiguration = AllScreenConfiguration + a + ",";
             }
 
-            ConfigurationManager.AppSettings["VirtualScreenSetting"] = AllScreenConfiguration;
-
-
             Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             cfa.AppSettings.Settings["VirtualScreenSetting"].Value = AllScreenConfiguration;
             cfa.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         public void AppVirtualSettingDelete(string ScreenName) {
@@ -271,9 +268,9 @@ namespace Browser.Main.AppSetting
             //去掉最后一个没用的值
             al.RemoveAt(array.Length - 1);
 
-            // This index is not divided by 6, so the first match must be the name field. The six
-            // fields from there are removed. A missing name gives -1, and RemoveAt throws.
-            int position = al.IndexOf(ScreenName);
+            // The name is looked up among the name fields alone, and the six fields of its record
+            // are removed. A missing name gives -6, and RemoveAt throws.
+            int position = al.ToArray().Where((field, i) => i % 6 == 0).ToList().IndexOf(ScreenName) * 6;
 
             for (int i = 0; i < 6; i++) {
                 al.RemoveAt(position);
@@ -285,13 +282,11 @@ namespace Browser.Main.AppSetting
                 AllScreenConfiguration = AllScreenConfiguration + a + ",";
             }
 
-            ConfigurationManager.AppSettings["VirtualScreenSetting"] = AllScreenConfiguration;
-
-
             Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             cfa.AppSettings.Settings["VirtualScreenSetting"].Value = AllScreenConfiguration;
             cfa.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         /// <summary>
@@ -302,13 +297,11 @@ namespace Browser.Main.AppSetting
             string AllScreenConfiguration = ConfigurationManager.AppSettings["VirtualScreenSetting"];
             AllScreenConfiguration = AllScreenConfiguration + virtualConf + ",";
 
-            ConfigurationManager.AppSettings["VirtualScreenSetting"] = AllScreenConfiguration;
-
-
             Configuration cfa = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             cfa.AppSettings.Settings["VirtualScreenSetting"].Value = AllScreenConfiguration;
             cfa.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
     }
 }

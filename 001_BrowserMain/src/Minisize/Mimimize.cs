@@ -86,9 +86,8 @@ namespace Browser.Main.Minisize
                 //设置托盘的各个属性
                 notifyIcon.BalloonTipText = "lorralin";
                 notifyIcon.Text = "lorralin";
-                // This relative path is resolved against the current working directory. A new Icon
-                // is loaded on every minimise.
-                notifyIcon.Icon = new System.Drawing.Icon("Resources/icon.ico");
+                // The icon is loaded once, from the Resources folder beside the program.
+                notifyIcon.Icon = notifyIcon.Icon ?? new System.Drawing.Icon(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources/icon.ico"));
                 notifyIcon.ShowBalloonTip(1500);
                 notifyIcon.Visible = true;
                 // The window is hidden rather than left on the taskbar.

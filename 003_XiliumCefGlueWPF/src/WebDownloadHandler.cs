@@ -45,6 +45,8 @@ namespace Xilium.CefGlue.WPF
                     // save the file; the subscriber handles it.
                     return;
                 }
+                // Without a quoted file name in the header, the subscriber gets the suggested name.
+                this._beforeDownloadInPC(downloadItem.Url, suggestedName, downloadItem.TotalBytes);
             } else {
                 callback.Continue(string.Empty, true);
             }

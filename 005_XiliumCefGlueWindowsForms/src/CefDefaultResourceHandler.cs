@@ -134,11 +134,12 @@ namespace Xilium.CefGlue.WindowsForms
         }
 
         /// <summary>
-        /// Cancel only drops the reference and never disposes the stream, so after a cancel Dispose
-        /// has nothing left to release.
+        /// Cancel releases the stream as Dispose does (only when AutoDisposeStream is set), then
+        /// drops the reference.
         /// </summary>
         protected override void Cancel()
         {
+            Dispose();
             this.Stream = null;
         }
 

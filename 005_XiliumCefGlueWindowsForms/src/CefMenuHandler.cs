@@ -41,10 +41,9 @@ namespace Xilium.CefGlue.WindowsForms
             model.AddItem(GoForward, "前进");
             model.AddItem(Reload, "刷新");
 
-            // Ids for the host window's own entries start here; 1001 lies above the fixed command
-            // ids and below Download at 1006, so a sixth host entry would share an id with
-            // Download.
-            int id = 1001;
+            // Ids for the host window's own entries start just above Download, so that none of
+            // them shares an id with a fixed command.
+            int id = Download + 1;
             model.AddSeparator();
 
 
@@ -100,7 +99,7 @@ namespace Xilium.CefGlue.WindowsForms
             //自定义菜单
             if (webBrowser.ContextMenu != null)
             {
-                // Each host menu entry, separators included, gets the next id from 1001 up and is
+                // Each host menu entry, separators included, gets the next id from 1007 up and is
                 // recorded in commandItems, so ids stay in step with the host menu's order.
                 foreach (MenuItem item in webBrowser.ContextMenu.MenuItems)
                 {
@@ -145,7 +144,7 @@ namespace Xilium.CefGlue.WindowsForms
                     host.ShowDevTools(windowInfo, new DevToolsWebClient(), new CefBrowserSettings(), new CefPoint(0, 0));
                     return true;
                 case Search:
-                    browser.GetMainFrame().LoadUrl("https://weixin.sogou.com/weixin?type=2&query=" + state.SelectionText);
+                    browser.GetMainFrame().LoadUrl("https://weixin.sogou.com/weixin?type=2&query=" + Uri.EscapeDataString(state.SelectionText));
                     return true;
                 case LinkUrl:
                     if (state.LinkUrl != null)  Clipboard.SetText(state.LinkUrl);

@@ -144,6 +144,8 @@ namespace Xilium.CefGlue.WindowsForms
         public string OrgfileName { get; set; }
         public string DownUrl { get; set; }
         public long FileSize { get; set; }
+        /// <summary>True once a cookie has been visited.</summary>
+        public bool Visited { get { return coDatas.Count > 0; } }
         public MyCefCookieVisitor(CefWebBrowser c)
         {
             _core = c;
@@ -271,6 +273,15 @@ namespace Xilium.CefGlue.WindowsForms
             if (!b)
             {
                 _downfile(suggestedName, downloadItem.Url, downloadItem.TotalBytes, null);
+            }
+            else
+            {
+                // With no cookie for the URL Visit never runs and nothing is sent, so once the
+                // visit has had a second the file is fetched here without cookies.
+                System.Threading.Tasks.Task.Delay(1000).ContinueWith(t =>
+                {
+                    if (!mcv.Visited) _core.InvokeIfRequired(() => _downfile(mcv.OrgfileName, mcv.DownUrl, mcv.FileSize, null));
+                });
             }
             // A browser with no main-frame URL, or one whose download came from a redirect, seems
             // to exist only to start the download. It is closed by posting WM_CLOSE.

@@ -20,6 +20,7 @@ namespace Xilium.CefGlue.WindowsForms
         }
         protected override bool OnBeforeUnloadDialog(CefBrowser browser, string messageText, bool isReload, CefJSDialogCallback callback)
         {
+            callback.Continue(true, String.Empty);
             return true;    //是否弹出刷新提示框
         }
 
@@ -42,7 +43,7 @@ namespace Xilium.CefGlue.WindowsForms
                     {
                         message_text = message_text.Remove(0, 9);
                         Form main = _core.FindForm();
-                        string mainUrl = browser.GetMainFrame().Url.Remove(browser.GetMainFrame().Url.Length - 1);
+                        string mainUrl = browser.GetMainFrame().Url;
                         if (mainUrl.EndsWith("/"))
                         {
                             mainUrl = mainUrl.Remove(mainUrl.Length - 1);
@@ -58,6 +59,7 @@ namespace Xilium.CefGlue.WindowsForms
                             pForm.Controls.Add(br);
                             br.Navigate(url);
                             pForm.ShowDialog();
+                            pForm.Dispose();
                         };
                         main.Invoke(act);
                     }

@@ -95,6 +95,8 @@ namespace Xilium.CefGlue.WindowsForms
 					break;
 				case 576:
 					flag = HandleTouchMessage(msg, wParam, lParam);
+					// A touch message kept from the original procedure has its input handle closed here.
+					if (flag) WinApi.CloseTouchInputHandle(lParam);
 					break;
 				}
 				// Handled messages return zero and are never passed on; all other messages go to

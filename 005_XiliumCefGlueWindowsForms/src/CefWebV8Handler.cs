@@ -18,7 +18,7 @@ namespace Xilium.CefGlue.WindowsForms
             {
                 PrintPreview(_browser.GetMainFrame().Url);
             }
-            exception = "invalid";
+            exception = name == "preview" ? null : "invalid";
             returnValue = CefV8Value.CreateNull();
             return true;
         }

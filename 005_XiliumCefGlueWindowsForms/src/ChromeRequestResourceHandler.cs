@@ -49,7 +49,8 @@ namespace Xilium.CefGlue.WindowsForms
         protected override void GetResponseHeaders(CefResponse response, out long responseLength, out string redirectUrl)
         {
             response.MimeType = "text/html";
-            response.Status = 200;
+            // No embedded page by that name: an empty 404.
+            response.Status = responseData == null ? 404 : 200;
 
             response.StatusText = "OK, hello from handler!";
 
@@ -57,7 +58,7 @@ namespace Xilium.CefGlue.WindowsForms
             headers.Add("Cache-Control", "private");
             response.SetHeaderMap(headers);
 
-            responseLength = responseData.Length;
+            responseLength = responseData == null ? 0 : responseData.Length;
 
             redirectUrl = null;
         }
@@ -77,7 +78,7 @@ namespace Xilium.CefGlue.WindowsForms
 
         protected override bool ReadResponse(Stream response, int bytesToRead, out int bytesRead, CefCallback callback)
         {
-            if (bytesToRead == 0 || pos >= responseData.Length)
+            if (bytesToRead == 0 || responseData == null || pos >= responseData.Length)
             {
                 bytesRead = 0;
                 return false;

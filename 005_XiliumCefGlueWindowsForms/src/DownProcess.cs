@@ -37,11 +37,16 @@ namespace Xilium.CefGlue.WindowsForms
         }
 
         /// <summary>
-        /// Called from the download thread, so it touches controls across threads. Any nonzero Code
-        /// shows the message and closes the window.
+        /// Called from the download thread, so it runs itself again on the window's thread before
+        /// it touches controls. Any nonzero Code shows the message and closes the window.
         /// </summary>
         public void _down_OnDownloadEvent(DownloadEventArgs args)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => _down_OnDownloadEvent(args)));
+                return;
+            }
             // ProgressPercentage runs 0–100; a value of 50 with a Maximum of 100 gives 50.
             this.progressBar1.Value = progressBar1.Maximum * args.ProgressPercentage / 100;
             Console.WriteLine("args.ProgressPercentage==" + args.ProgressPercentage);

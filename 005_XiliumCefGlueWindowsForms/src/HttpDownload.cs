@@ -103,7 +103,7 @@ namespace Xilium.CefGlue.WindowsForms
                 downloadevent.ProgressPercentage = 0;
 
                 string dir = Path.GetDirectoryName(destfile);
-                if (!Directory.Exists(dir))
+                if (dir != "" && !Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
@@ -209,9 +209,9 @@ namespace Xilium.CefGlue.WindowsForms
                             {
                                 downloadevent.TotalBytesToReceive = len;
                                 downloadevent.BytesReceived += iBytesRead;
-                                // ContentLength is -1 when the size is unknown, which gives
-                                // negative percentages; the len == 0 guard covers only 0.
-                                downloadevent.ProgressPercentage = len == 0 ? 0 : (int)(downloadevent.BytesReceived * 100 / len);
+                                // ContentLength is -1 when the size is unknown; the percentage
+                                // then stays 0.
+                                downloadevent.ProgressPercentage = len <= 0 ? 0 : (int)(downloadevent.BytesReceived * 100 / len);
                                 _downloadEvent(downloadevent);
                             }
                             try { Thread.Sleep(0); }

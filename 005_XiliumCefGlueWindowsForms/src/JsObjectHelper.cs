@@ -33,22 +33,22 @@ namespace Xilium.CefGlue.WindowsForms
                 foreach (var proInfo in obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
                 {
                     var name = proInfo.Name.Substring(0, 1).ToLower() + proInfo.Name.Remove(0, 1);
-                    if (proInfo.CanWrite)
+                    if (proInfo.CanRead)
                     {
                         //定义一个GetXXX方法，并定义成XXX属性
                         jsObject.AppendFormat(@"
                     {0}.__defineGetter__('{2}', function(){{
-                        native function {1}();
-                        return {1}();
+                        native function {0}${1}();
+                        return {0}${1}();
                     }});", objName, proInfo.Name, name);
                     }
-                    if (proInfo.CanRead)
+                    if (proInfo.CanWrite)
                     {
                         //定义一个SetXXX方法，并定义为XXX属性
                         jsObject.AppendFormat(@"
                     {0}.__defineSetter__('{2}', function(value){{
-                        native function {1}();
-                        if(b) {1}(value);
+                        native function {0}${1}();
+                        {0}${1}(value);
                     }});", objName, proInfo.Name, name);
                     }
                 }
@@ -68,8 +68,8 @@ namespace Xilium.CefGlue.WindowsForms
                     }
                     jsObject.AppendFormat(@"
                     {0}.{2} = function({3}){{
-                        native function {1}();
-                        return {1}({3});
+                        native function {0}${1}();
+                        return {0}${1}({3});
                     }};", objName, methodInfo.Name, name, args);
                 }
                 jsObject.Append(@"
@@ -85,8 +85,10 @@ namespace Xilium.CefGlue.WindowsForms
 
         internal static bool Execute(string name, CefV8Value value, CefV8Value[] arguments, out CefV8Value returnValue, out string exception)
         {
-            string methodName = name.Substring(0, 1).ToUpper() + name.Remove(0, 1);
-            object obj = _jsObjects.FirstOrDefault().Value;
+            // Native functions are named object$Member, so each call reaches its own object.
+            string member = name.Substring(name.LastIndexOf('$') + 1);
+            string methodName = member.Substring(0, 1).ToUpper() + member.Remove(0, 1);
+            object obj = _jsObjects[name.Remove(name.LastIndexOf('$'))];
             List<object> args = new List<object>(arguments.Length);
             foreach (var cefV8 in arguments)
             {
@@ -115,10 +117,15 @@ namespace Xilium.CefGlue.WindowsForms
                     args.Add(null);
                 }
             }
-            var retObj = obj.GetType().GetMethod(methodName).Invoke(obj, args.ToArray());
+            // A property's getter is called with no argument and its setter with the value.
+            var property = obj.GetType().GetProperty(methodName);
+            object retObj = null;
+            if (property == null) retObj = obj.GetType().GetMethod(methodName).Invoke(obj, args.ToArray());
+            else if (args.Count == 0) retObj = property.GetValue(obj, null);
+            else property.SetValue(obj, args[0], null);
             returnValue = CefV8Value.CreateString(retObj == null ? null : retObj.ToString());
             exception = null;
-            return false;
+            return true;
         }
     }
 }

@@ -244,6 +244,15 @@ namespace Xilium.CefGlue
             return callback.Success;
         }
 
+        /// <summary>A page with a before-unload handler is left: true where the handler's answer lets it go.</summary>
+        public bool RunBeforeUnloadDialog(string messageText, bool isReload)
+        {
+            var callback = new CefJSDialogCallback();
+            var handler = _client == null ? null : _client.JSDialogHandler;
+            if (handler != null) handler.BeforeUnloadDialog(_browser, messageText, isReload, callback);
+            return callback.Success;
+        }
+
         /// <summary>A right-click: builds the default menu for what was clicked and lets the handler change it.</summary>
         public CefMenuModel ShowContextMenu(CefContextMenuParams state)
         {
@@ -383,5 +392,7 @@ namespace Xilium.CefGlue
         {
             return OnJSDialog(browser, originUrl, dialogType, messageText, defaultPromptText, callback, out suppressMessage);
         }
+
+        internal bool BeforeUnloadDialog(CefBrowser browser, string messageText, bool isReload, CefJSDialogCallback callback) { return OnBeforeUnloadDialog(browser, messageText, isReload, callback); }
     }
 }

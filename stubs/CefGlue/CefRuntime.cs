@@ -36,7 +36,8 @@ namespace Xilium.CefGlue
         // forwards to a native function: the native function's name and the handler behind it.
         private static readonly Dictionary<string, KeyValuePair<string, CefV8Handler>> _extensionFunctions = new Dictionary<string, KeyValuePair<string, CefV8Handler>>();
         private static readonly Dictionary<string, CefSchemeHandlerFactory> _schemeFactories = new Dictionary<string, CefSchemeHandlerFactory>(StringComparer.OrdinalIgnoreCase);
-        private static readonly Regex NativeMember = new Regex(@"(?<path>[A-Za-z_$][\w$.]*)\s*=\s*function\s*\([^)]*\)\s*\{\s*native function (?<native>\w+)\s*\(");
+        // A property's getter is kept under "path.name", its setter under "path.name=".
+        private static readonly Regex NativeMember = new Regex(@"(?<path>[A-Za-z_$][\w$.]*)(?:\s*=\s*|\.__define(?<accessor>[GS])etter__\('(?<name>\w+)',\s*)function\s*\([^)]*\)\s*\{\s*native function (?<native>[\w$]+)\s*\(");
 
         internal static CefApp App { get; private set; }
 
@@ -53,7 +54,8 @@ namespace Xilium.CefGlue
             if (string.IsNullOrEmpty(extensionName) || javascriptCode == null) return false;
             foreach (Match m in NativeMember.Matches(javascriptCode))
             {
-                _extensionFunctions[m.Groups["path"].Value] = new KeyValuePair<string, CefV8Handler>(m.Groups["native"].Value, handler);
+                var path = m.Groups["path"].Value + (m.Groups["name"].Success ? "." + m.Groups["name"].Value : "") + (m.Groups["accessor"].Value == "S" ? "=" : "");
+                _extensionFunctions[path] = new KeyValuePair<string, CefV8Handler>(m.Groups["native"].Value, handler);
             }
             return true;
         }
@@ -74,18 +76,24 @@ namespace Xilium.CefGlue
             return handler == null ? null : handler.Serve(request);
         }
 
+        private static readonly Regex Property = new Regex(@"^\s*(?<path>[A-Za-z_$][\w$.]*)\s*(?:=\s*(?<args>.+?))?\s*;?\s*$", RegexOptions.Singleline);
         private static readonly Regex Call = new Regex(@"^\s*(?<callee>[A-Za-z_$][\w$.]*)\s*\((?<args>.*)\)\s*;?\s*$", RegexOptions.Singleline);
         private static readonly Regex Argument = new Regex(@"\s*(?:'(?<s>[^']*)'|""(?<s>[^""]*)""|(?<v>[^,]+))\s*(?:,|$)");
 
         /// <summary>
         /// Runs a script that is a single call, such as "PeltaLinWindow.Close()" or "preview()",
-        /// against the registered extensions and the frame's global object. Literal arguments
-        /// (strings, numbers, true/false/null) are passed on. Returns null where nothing answers.
+        /// or a read or an assignment of a registered property, such as "obj.name = 'a'", against
+        /// the registered extensions and the frame's global object. Literal arguments (strings,
+        /// numbers, true/false/null) are passed on. Returns null where nothing answers.
         /// </summary>
         internal static CefV8Value Run(string code, CefV8Context context)
         {
+            var native = default(KeyValuePair<string, CefV8Handler>);
             var m = Call.Match(code ?? "");
-            if (!m.Success) return null;
+            var property = Property.Match(code ?? "");
+            var isProperty = !m.Success && property.Success && _extensionFunctions.TryGetValue(property.Groups["path"].Value + (property.Groups["args"].Success ? "=" : ""), out native);
+            if (isProperty) m = property;
+            else if (!m.Success) return null;
             var args = new List<CefV8Value>();
             foreach (Match a in Argument.Matches(m.Groups["args"].Value))
             {
@@ -93,8 +101,7 @@ namespace Xilium.CefGlue
                 args.Add(a.Groups["s"].Success ? CefV8Value.CreateString(a.Groups["s"].Value) : Literal(a.Groups["v"].Value.Trim()));
             }
             var callee = m.Groups["callee"].Value;
-            KeyValuePair<string, CefV8Handler> native;
-            if (_extensionFunctions.TryGetValue(callee, out native))
+            if (isProperty || _extensionFunctions.TryGetValue(callee, out native))
             {
                 return CefV8Value.CreateFunction(native.Key, native.Value).ExecuteFunction(null, args.ToArray());
             }

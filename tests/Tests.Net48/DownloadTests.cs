@@ -46,6 +46,70 @@ namespace Tests
         }
 
         [Fact]
+        public void DownloadWithoutCookiesIsFetchedInItsProgressWindow()
+        {
+            var form = new Form();
+            var browser = new CefWebBrowser { StartUrl = "http://site/" };
+            form.Controls.Add(browser);
+            var handle = browser.Handle;
+            var target = Path.GetFullPath("data.bin");
+            File.Delete(target);
+            // The progress window is updated from the download's own thread.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (var server = new LoopbackServer())
+                {
+                    var titles = new System.Collections.Generic.List<string>();
+                    Dialogs.Answer(DialogResult.OK, () =>
+                    {
+                        browser.Browser.GetHost().StartDownload(server.Url + "file");
+                        for (int i = 0; i < 1000 && !titles.Contains(""); i++)
+                        {
+                            Application.DoEvents();
+                            Thread.Sleep(20);
+                        }
+                    }, f =>
+                    {
+                        // The save dialog keeps the suggested name in the working folder.
+                        titles.Add(f.Text);
+                        foreach (var save in f.Controls.OfType<Button>().Where(b => b.Text == "Save")) save.PerformClick();
+                    });
+                    Assert.Equal(LoopbackServer.File, File.ReadAllBytes(target));
+                }
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+                File.Delete(target);
+            }
+        }
+
+        sealed class DownloadClient : CefClient
+        {
+            readonly CefDownloadHandler _handler;
+            public DownloadClient(CefDownloadHandler handler) { _handler = handler; }
+            protected override CefDownloadHandler GetDownloadHandler() { return _handler; }
+        }
+
+        [Fact]
+        public void WpfDownloadHandlerHandsEveryDownloadToItsSubscriber()
+        {
+            var handler = new Xilium.CefGlue.WPF.WebDownloadHandler();
+            string name = null;
+            handler.BeforceDownloadInPC += (url, file, size) => name = file;
+            var host = CefBrowserHost.CreateBrowserSync(CefWindowInfo.Create(), new DownloadClient(handler), new CefBrowserSettings(), "http://site/").GetHost();
+            using (var server = new LoopbackServer())
+            {
+                host.StartDownload(server.Url + "file");
+                Assert.Equal("data.bin", name);
+                // No file name in the response's headers: the suggested one.
+                host.StartDownload(server.Url + "slow");
+                Assert.Equal("slow", name);
+            }
+        }
+
+        [Fact]
         public void HandedInDownloadHandlerSavesIntoTheWorkingFolder()
         {
             var form = new Form();

@@ -16,6 +16,14 @@ namespace Tests
         public void Record(string text, int count) { Calls += text + ":" + count; }
     }
 
+    public class Counter
+    {
+        public int Reads;
+        public int Count { get { return ++Reads; } }
+        public string Name { get; set; }
+        public void Add(int n) { Reads += n; }
+    }
+
     /// <summary>Run as the entry assembly in its own domain: serves a chrome:// address through the control's scheme handler into a file.</summary>
     public static class EntryPage
     {
@@ -23,7 +31,8 @@ namespace Tests
         {
             var browser = new CefWebBrowser();
             var handle = browser.Handle;
-            File.WriteAllBytes(args[1], CefRuntime.ServeRequest(browser.Browser, new CefRequest { Url = args[0] }).Body);
+            var response = CefRuntime.ServeRequest(browser.Browser, new CefRequest { Url = args[0] });
+            File.WriteAllText(args[1], response.Status + " " + Encoding.UTF8.GetString(response.Body));
         }
     }
 
@@ -132,19 +141,26 @@ namespace Tests
             Assert.False(answer);
             Assert.Equal("提示", Dialogs.Answer(DialogResult.OK, () => answer = host.RunJSDialog(CefJSDialogType.Prompt, "Name?", "x", out input)));
             Assert.False(answer);
+            Assert.True(host.RunBeforeUnloadDialog("离开此页?", false));
         }
 
         [Fact]
         public void PageScriptsCallRegisteredObjectsAndPreview()
         {
             var recorder = new Recorder();
+            var counter = new Counter();
             JsObjectHelper.RegisterJsObject("recorder", recorder);
+            JsObjectHelper.RegisterJsObject("counter", counter);
             CefRuntime.Initialize(new CefWebApp());
             var browser = Create("http://site/");
 
             browser.ExecuteScript("recorder.record('abc', 3)");
+            browser.ExecuteScript("counter.add(2)");
+            browser.ExecuteScript("counter.count");
+            browser.ExecuteScript("counter.name = 'n1'");
 
             Assert.Equal("abc:3", recorder.Calls);
+            Assert.Equal((3, "n1"), (counter.Reads, counter.Name));
             Assert.True(browser.Browser.GetMainFrame().GetV8Context().GetGlobal().GetValue("preview").IsFunction);
         }
 
@@ -156,6 +172,11 @@ namespace Tests
             domain.ExecuteAssembly(typeof(EntryPage).Assembly.Location, new[] { "chrome://page.html", output });
             AppDomain.Unload(domain);
             Assert.Contains("embedded page", File.ReadAllText(output));
+            var missing = Path.GetTempFileName();
+            domain = AppDomain.CreateDomain("entry", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.ExecuteAssembly(typeof(EntryPage).Assembly.Location, new[] { "chrome://missing.html", missing });
+            AppDomain.Unload(domain);
+            Assert.Equal("404 ", File.ReadAllText(missing));
 
             var handler = CefDefaultResourceHandler.FromStream(new MemoryStream(Encoding.UTF8.GetBytes("body text")), "text/plain");
             handler.Headers.Add("X-Test", "1");

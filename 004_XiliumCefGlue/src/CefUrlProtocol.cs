@@ -31,7 +31,8 @@ namespace Xilium.CefGlue
         CefResponse response;
         NSHttpUrlResponse resp;
         MemoryStream stream;
-        ManualResetEvent dataReady;
+        // Each wait takes one Continue (or the stop), so a read after it waits for the next one.
+        AutoResetEvent dataReady = new AutoResetEvent(false);
 
         [Export("canInitWithRequest:")]
         public static bool canInitWithRequest(NSUrlRequest request)
@@ -67,9 +68,8 @@ namespace Xilium.CefGlue
         public override void StartLoading()
         {
             CefSchemeHandlerFactory factory;
-            // The lookup uses the scheme as given, so a scheme registered only in lowercase may
-            // pass canInitWithRequest yet miss here.
-            if (CefRuntime.factories.TryGetValue(Request.Url.Scheme, out factory))
+            // The lookup lowercases the scheme, as canInitWithRequest does.
+            if (CefRuntime.factories.TryGetValue(Request.Url.Scheme.ToLowerInvariant(), out factory))
             {
                 var allevoRequest = CefRequest.FromNative(Request, null);
                 handler = factory.create(null, null, Request.Url.Scheme, allevoRequest);
@@ -132,6 +132,14 @@ namespace Xilium.CefGlue
         internal void ProcessRequest_Cancel()
         {
             StopLoading();
+            // Before any response no read runs to report the end, so the failure is reported here.
+            if (response == null)
+            {
+                this.BeginInvokeOnMainThread(() =>
+                {
+                    Client.FailedWithError(this, new NSError((NSString)"Request cancelled by the user", (nint)0, new NSDictionary()));
+                });
+            }
         }
 
         internal void ReadResponse(object o)

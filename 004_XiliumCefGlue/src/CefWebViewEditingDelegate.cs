@@ -168,9 +168,9 @@ namespace Xilium.CefGlue
             w = v.Window;
             this.dx = dx;
             this.dy = dy;
-            // Location is the view's frame center converted to window coordinates; the frame is in
-            // the superview's space, so the center is that of the frame rect as given.
-            p = v.ConvertPointToView(new CGPoint(v.Frame.GetMidX(), v.Frame.GetMidY()), null);
+            // Location is the view's centre, taken from its own bounds, converted to window
+            // coordinates.
+            p = v.ConvertPointToView(new CGPoint(v.Bounds.GetMidX(), v.Bounds.GetMidY()), null);
         }
 
         [Export("window")]

@@ -48,10 +48,7 @@ namespace Tests
         [Fact]
         public void DownloadWithoutCookiesIsFetchedInItsProgressWindow()
         {
-            var form = new Form();
-            var browser = new CefWebBrowser { StartUrl = "http://site/" };
-            form.Controls.Add(browser);
-            var handle = browser.Handle;
+            var browser = WindowsFormsTests.Create("http://site/");
             var target = Path.GetFullPath("data.bin");
             File.Delete(target);
             // The progress window is updated from the download's own thread.
@@ -112,10 +109,7 @@ namespace Tests
         [Fact]
         public void HandedInDownloadHandlerSavesIntoTheWorkingFolder()
         {
-            var form = new Form();
-            var browser = new CefWebBrowser { StartUrl = "http://site/" };
-            form.Controls.Add(browser);
-            var handle = browser.Handle;
+            var browser = WindowsFormsTests.Create("http://site/");
             browser.DownloadHandler = new WebDownloadHandler(browser);
             using (var server = new LoopbackServer())
             {

@@ -38,7 +38,7 @@ namespace Tests
 
     public class WindowsFormsTests
     {
-        static CefWebBrowser Create(string url, CefClientConfig config = null)
+        internal static CefWebBrowser Create(string url, CefClientConfig config = null)
         {
             var form = new Form();
             var browser = new CefWebBrowser(config ?? new CefClientConfig()) { StartUrl = url };

@@ -634,7 +634,6 @@ namespace Browser.Main
                 // the request cannot be sent.
                 if (ps[i].ProcessName == "Fish")
                 {
-                    IntPtr wptr = ps[i].MainWindowHandle;
                     if (!ps[i].CloseMainWindow())
                     {
                         ps[i].Kill();

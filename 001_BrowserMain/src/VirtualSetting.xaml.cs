@@ -97,7 +97,7 @@ namespace Browser.Main
         //头部标签拖动事件
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            var point = e.MouseDevice.GetPosition((IInputElement) this);
+            var point = e.MouseDevice.GetPosition(this);
             if (e.LeftButton == MouseButtonState.Pressed)
             {
                 // Dragging only starts from the top 30 pixels.

@@ -107,9 +107,9 @@ namespace Xilium.CefGlue
                 return;
             }
             response = CefResponse.Create();
-            long a;
-            string s;
-            handler.getResponseHeaders(response, out a, out s);
+            long responseLength;
+            string redirectUrl;
+            handler.getResponseHeaders(response, out responseLength, out redirectUrl);
             NSMutableDictionary headers = new NSMutableDictionary();
             if (response.MimeType != null)
             {
@@ -137,22 +137,22 @@ namespace Xilium.CefGlue
             {
                 this.BeginInvokeOnMainThread(() =>
                 {
-                    Client.FailedWithError(this, new NSError((NSString)"Request cancelled by the user", (nint)0, new NSDictionary()));
+                    Client.FailedWithError(this, new NSError((NSString)"Request cancelled by the user", 0, new NSDictionary()));
                 });
             }
         }
 
         internal void ReadResponse(object o)
         {
-            int num;
+            int bytesRead;
             // Up to 64 KB per read; the loop ends when stopped or when the handler returns false.
-            if (!stopped && handler.readResponse(stream, 65536, out num, readCallback))
+            if (!stopped && handler.readResponse(stream, BufferSize, out bytesRead, readCallback))
             {
-                if (num > 0)
+                if (bytesRead > 0)
                 {
-                    // Rewinds by the bytes just written so only this chunk is read out. For num
-                    // 100, the position moves back 100 bytes.
-                    stream.Seek((long)(-(long)num), SeekOrigin.Current);
+                    // Rewinds by the bytes just written so only this chunk is read out. For 100
+                    // bytes read, the position moves back 100 bytes.
+                    stream.Seek(-bytesRead, SeekOrigin.Current);
                     NSData data = NSData.FromStream(stream);
                     this.BeginInvokeOnMainThread(() =>
                     {
@@ -171,7 +171,7 @@ namespace Xilium.CefGlue
                 if (stopped)
                 {
                     // A stopped load is reported as a failure with code 0, not as finished.
-                    Client.FailedWithError(this, new NSError((NSString)"Request cancelled by the user", (nint)0, new NSDictionary()));
+                    Client.FailedWithError(this, new NSError((NSString)"Request cancelled by the user", 0, new NSDictionary()));
                     return;
                 }
                 Client.FinishedLoading(this);

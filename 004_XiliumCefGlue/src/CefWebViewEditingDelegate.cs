@@ -311,7 +311,7 @@ namespace Xilium.CefGlue
         [Export("_scrollCount")]
         public virtual nfloat ScrollCount ()
         {
-            return (nfloat)0;
+            return 0;
         }
 
         [Export("_unacceleratedScrollingDeltaX")]

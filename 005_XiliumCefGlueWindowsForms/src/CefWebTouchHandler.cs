@@ -85,23 +85,23 @@ namespace Xilium.CefGlue.WindowsForms
 		{
 			try
 			{
-				bool flag = false;
+				bool handled = false;
 				switch (msg)
 				{
 				case 583:
 				case 581:
 				case 582:
-					flag = HandlePointerMessage(msg, wParam, lParam);
+					handled = HandlePointerMessage(msg, wParam, lParam);
 					break;
 				case 576:
-					flag = HandleTouchMessage(msg, wParam, lParam);
+					handled = HandleTouchMessage(msg, wParam, lParam);
 					// A touch message kept from the original procedure has its input handle closed here.
-					if (flag) WinApi.CloseTouchInputHandle(lParam);
+					if (handled) WinApi.CloseTouchInputHandle(lParam);
 					break;
 				}
 				// Handled messages return zero and are never passed on; all other messages go to
 				// the original procedure.
-				return flag ? IntPtr.Zero : WinApi.CallWindowProc(mOldChromeWndProc, hWnd, msg, wParam, lParam);
+				return handled ? IntPtr.Zero : WinApi.CallWindowProc(mOldChromeWndProc, hWnd, msg, wParam, lParam);
 			}
 			catch (Exception ex)
 			{
@@ -173,9 +173,9 @@ namespace Xilium.CefGlue.WindowsForms
 							break;
 						}
 					}
-					catch (Exception obj)
+					catch (Exception ex)
 					{
-						Trace.WriteLine(obj);
+						Trace.WriteLine(ex);
 					}
 				}
 			});
@@ -189,17 +189,17 @@ namespace Xilium.CefGlue.WindowsForms
 				Console.WriteLine("core.BeginInvoke 空对象，返回不处理");
 				return true;
 			}
-			int num = WinApi.SignedLOWORD(wParam);
+			int inputCount = WinApi.SignedLOWORD(wParam);
 			// The low word of wParam gives the number of touch points; the array is sized to match
 			// for GetTouchInputInfo.
-			WinApi.TOUCHINPUT[] array = new WinApi.TOUCHINPUT[num];
-			if (!WinApi.GetTouchInputInfo(lParam, num, array, touchInputSize))
+			WinApi.TOUCHINPUT[] inputs = new WinApi.TOUCHINPUT[inputCount];
+			if (!WinApi.GetTouchInputInfo(lParam, inputCount, inputs, touchInputSize))
 			{
 				return false;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < inputCount; i++)
 			{
-				WinApi.TOUCHINPUT input = array[i];
+				WinApi.TOUCHINPUT input = inputs[i];
 				// Touch coordinates come in hundredths of a pixel, so dividing by 100 gives
 				// pixels, for example 123456 becomes 1234.
 				Point screen = new Point(input.x / 100, input.y / 100);
@@ -238,9 +238,9 @@ namespace Xilium.CefGlue.WindowsForms
 								core.Browser.GetHost().SendMouseMoveEvent(cefMouseEvent, false);
 							}
 						}
-						catch (Exception obj)
+						catch (Exception ex)
 						{
-							Trace.WriteLine(obj);
+							Trace.WriteLine(ex);
 						}
 					}
 				});

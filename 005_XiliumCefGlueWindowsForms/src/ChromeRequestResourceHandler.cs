@@ -65,7 +65,7 @@ namespace Xilium.CefGlue.WindowsForms
 
         protected override bool Skip(long bytesToSkip, out long bytesSkipped, CefResourceSkipCallback callback)
         {
-            bytesSkipped = unchecked((long)-2);
+            bytesSkipped = -2;
             return false;
         }
 

@@ -22,7 +22,7 @@ namespace Xilium.CefGlue.WindowsForms
 		/// </summary>
 		public static Point DivideByDpi(Point point)
 		{
-			return new Point((int)((double)(point.X * 96) / (double)DpiX), (int)((double)(point.Y * 96) / (double)DpiY));
+			return new Point((int)((double)(point.X * 96) / DpiX), (int)((double)(point.Y * 96) / DpiY));
 		}
 
 		/// <summary>

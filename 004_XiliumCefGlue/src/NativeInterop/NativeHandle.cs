@@ -32,7 +32,7 @@ namespace NativeInterop
         /// </summary>
         internal static void Destroy(NativeHandle* m)
         {
-            Marshal.FreeHGlobal((IntPtr)(void*)m);
+            Marshal.FreeHGlobal((IntPtr)m);
         }
 
         /// <summary>

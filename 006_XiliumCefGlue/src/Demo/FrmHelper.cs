@@ -212,13 +212,13 @@ namespace Xilium.CefGlue.Demo
                 keybd_event((byte)Key,
                                    0x45,
                                     KEYEVENTF_EXTENDEDKEY,
-                                    (uint)0);
+                                    0);
 
                 //simulate a key release
                 keybd_event((byte)Key,
                             0x45,
                             KEYEVENTF_EXTENDEDKEY | KEYEVENTF_KEYUP,
-                            (uint)0);
+                            0);
             }
         }
 
